@@ -1,0 +1,9 @@
+using UnityEngine;
+using Vallara;
+
+namespace Gameplay.FieldUI
+{
+    class FieldUIRewardCardBox : Gameplay.PictureBook.PictureBookMandragoraCardBox
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Mandragora
+{
+    public enum ESeedType : int
+    {
+        HiSpeed,
+        Normal,
+        Heavy,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Vallara
+{
+    public enum ELanguage : int
+    {
+        Japanese,
+        English,
+        French,
+    }
+}
