@@ -9,7 +9,6 @@ using SaveSystem;
 using GameSystem;
 using GameSystem.Social;
 using Social;
-using Gameplay.Competition;
 
 namespace Gameplay
 {
@@ -133,7 +132,7 @@ namespace Gameplay
 			Screen.autorotateToPortraitUpsideDown = false;
 			
 			LanguageManager.CurrentLanguage = m_defaultLanguage;
-			VallaraDebug.LogLevel = m_debugLog ? VallaraDebug.ELogLevel.ConsoleLog : VallaraDebug.ELogLevel.NoLog;
+			VallaraDebug.LogLevel = m_debugLog ? VallaraDebug.ELogLevel.All : VallaraDebug.ELogLevel.None;
 
             //UIの挙動定義の反映
             GameFixedValue.DefaultFontHeightScale = m_defaultFontHeightScale;
@@ -244,7 +243,7 @@ namespace Gameplay
             GameSystem.ResourceCache.Instance.LoadGameObject( m_framePanelResource );
 			GameSystem.ResourceCache.Instance.LoadGameObject( m_fadePanelResource );
 
-			UI.UIManager.Instance.CreateUI( NORM_MANAGER_PATH );
+			UI.UIManager.Instance.CreateUI( NORM_MANAGER_PATH, null );
 			GameSystem.ResourceCache.Instance.LoadGameObject( STATE_MANAGER_PATH );
 		}
 

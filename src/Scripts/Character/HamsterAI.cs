@@ -855,14 +855,14 @@ namespace Character
             m_fsmState.Registry(State_MoveForEat, State_MoveForEat_Begin, State_MoveForEat_End);
             m_fsmState.Registry(State_Eat, State_Eat_Begin, State_Eat_End);
 
-            m_fsmState.Registry(State_Shaking, State_Shaking_Begin);
-            m_fsmState.Registry(State_ResetText, State_ResetText_Begin);
+            m_fsmState.Registry(State_Shaking, State_Shaking_Begin, null);
+            m_fsmState.Registry(State_ResetText, State_ResetText_Begin, null);
 
             m_fsmState.Registry(State_AutoOrder, State_AutoOrder_Begin, State_AutoOrder_End);
             m_fsmState.Registry(State_Font, State_Font_Begin, State_Font_End);
             m_fsmState.Registry(State_Touch, State_Touch_Begin, State_Touch_End);
 
-            m_fsmState.Registry(State_Ghost, State_Ghost_Begin);
+            m_fsmState.Registry(State_Ghost, State_Ghost_Begin, null);
         }
         #endregion
 

@@ -7,10 +7,9 @@ namespace Gameplay {
     using Vallara;
 
     using Character;
-    using Gameplay.Character.HamsterController;
 
-    using Character.Hamster;
-    using Character.Mandragora;
+    using Hamster;
+    using Mandragora;
     using GameSystem;
 
     using Norm;

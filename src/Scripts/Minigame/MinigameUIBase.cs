@@ -127,7 +127,7 @@ namespace Gameplay.Minigame
         {
             Destroy(i_window.gameObject);
 
-            if (i_select == TwoSelectionsWindow.ESelect.ESelect_1)
+            if (i_select == TwoSelectionsWindow.ESelect.Yes)
             {
                 EndGame();
                 return;

@@ -1,9 +1,7 @@
 using Gameplay;
 using GameSystem;
-using GlobalSetting;
 using SaveSystem;
 using UnityEngine;
-using Utility;
 
 namespace UI
 {

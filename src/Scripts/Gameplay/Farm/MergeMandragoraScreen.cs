@@ -27,7 +27,7 @@ namespace Gameplay.Farm {
             set {
                 Vallara.VallaraDebug.NullAssert(m_sprite, "Not set m_sprite!");
 
-                var info = Vallara.Singleton<Character.Mandragora.MandragoraTable>.Instance.GetInfo(value);
+                var info = Vallara.Singleton<Mandragora.MandragoraTable>.Instance.GetInfo(value);
                 Vallara.VallaraDebug.NullAssert(info, "Not found mandragoraInfo! ID=" + value);
 
                 info.ApplyIdleSprite(m_sprite);

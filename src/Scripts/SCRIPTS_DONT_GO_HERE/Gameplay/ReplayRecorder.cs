@@ -1,7 +1,6 @@
 using UnityEngine;
 using Gameplay.Minigame;
 using GameSystem.Minigame;
-using Common.Extensions;
 
 namespace Gameplay
 {

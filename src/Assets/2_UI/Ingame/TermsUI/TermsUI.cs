@@ -2,6 +2,7 @@ using UnityEngine;
 using GameSystem;
 using Vallara;
 using UI;
+using Tutorial;
 
 using Save = SaveSystem.SaveVariable;
 
@@ -20,7 +21,7 @@ namespace UI
 
 		private void GoNextState()
 		{
-			if( Singleton<Save>.Instance.TutorialStep == ETutorialStep.START ) {
+			if( Singleton<Save>.Instance.TutorialStep == ETutorialStep.Prologue ) {
 				SendCommand(EStateCommand.SwitchState, EGameState.Prologue.ToString());
 			}else{
 				SendCommand(EStateCommand.SwitchState, EGameState.Field.ToString());

@@ -233,7 +233,7 @@ namespace Mandragora
 				return false;
 			if( UnlockGeneration != 0 && ! Singleton<MandragoraTable>.Instance.IsUnlockGeneration(UnlockGeneration) )
 				return false;
-			int t = i_seed == ESeedType.HighSpeed	? HiSpeedSeed :
+			int t = i_seed == ESeedType.HiSpeed	? HiSpeedSeed :
 					i_seed == ESeedType.Normal		? NormalSeed : HeavySeed;
 			return ( t & (1<<i_level) ) != 0;
 		}
@@ -310,7 +310,7 @@ namespace Mandragora
 		/// </summary>
 		public ESeedType GetCanEasySeed()
 		{
-			return (ESeedType)(	(HiSpeedSeed != 0) ? ESeedType.HighSpeed : 
+			return (ESeedType)(	(HiSpeedSeed != 0) ? ESeedType.HiSpeed : 
 								(NormalSeed != 0) ? ESeedType.Normal : ESeedType.Heavy);
 		}
 

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using System;
 using Character;
 using Vallara;
-using Effect;
 using SaveSystem;
 using Tutorial;
 using Norm;
-using Evolution;
-using PriceSystem;
 using Mandragora;
 
 namespace UI

@@ -4,7 +4,6 @@ using GameSystem;
 using Social;
 using Vallara;
 using Character;
-using Evolution;
 using CutIn;
 
 namespace UI

@@ -43,5 +43,6 @@ namespace Sound
         Space_GetFuel,
         Space_HitEnemy,
         Space_Crash,
+        Minigame_Result_Falure,
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameSystem;
-using Common.Extensions;
 
 namespace Gameplay.Minigame.UFO
 {

@@ -24,7 +24,7 @@ public class Game2DFieldManager : RootFieldManagerGeneric<Game2DFieldManager>
         base.OnDestroy();
 	}    
 
-    public static Game2DFieldManager CreateField( string i_name = null, int i_layer = MINIGAME_LAYER, float i_depth = 0.0f, RootFieldManager.EPosition i_posType = RootFieldManager.EPosition.TOP_LEFT )
+    public static Game2DFieldManager CreateField( string i_name = null, int i_layer = MINIGAME_LAYER, float i_depth = 0.0f, RootFieldManager.EPosition i_posType = RootFieldManager.EPosition.Top )
     {
         return CreateFieldGeneric( FIELD_RESOURCE, i_name, i_layer, i_depth, i_posType );
     }
