@@ -29,6 +29,8 @@ namespace Hamugora.Player
         {
             Host.Reset();
             Host.s_output = m_output;
+            // the game's scripts are there to be found, as in the Unity player
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Gameplay.GameDaemon).TypeHandle);
             var scene = (GameObject)Resources.Load(FIRST_SCENE_OBJECT);
             if (scene == null)
             {

@@ -31,6 +31,7 @@ namespace UI
         {
             base.Awake();
             VallaraDebug.NullAssert(m_textGrid, "Not set m_textGrid!");
+            Setting();
         }
 
         /// <summary>
