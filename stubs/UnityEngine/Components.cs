@@ -94,6 +94,8 @@ namespace UnityEngine
     {
         [SerializeField]
         float m_duration = 1f;
+        [SerializeField]
+        bool m_playOnAwake = true;
         bool m_playing;
         float m_time;
 
@@ -108,10 +110,23 @@ namespace UnityEngine
         public void Play()
         {
             m_playing = true;
-            Host.s_particles.Add(this);
+            if (!Host.s_particles.Contains(this))
+            {
+                Host.s_particles.Add(this);
+            }
         }
 
         public void Clear() { }
+
+        /// <summary>Its object became active in the scene: it starts if it plays on awake, as Unity's do by default.</summary>
+        internal void OnActivated()
+        {
+            if (m_playOnAwake)
+            {
+                m_time = 0f;
+                Play();
+            }
+        }
 
         public bool IsAlive() => m_playing;
 

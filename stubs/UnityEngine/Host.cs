@@ -305,6 +305,10 @@ namespace UnityEngine
             {
                 foreach (var c in go.m_components.ToArray())
                 {
+                    if (c is ParticleSystem ps && active && go.activeInHierarchy)
+                    {
+                        ps.OnActivated();
+                    }
                     if (!(c is MonoBehaviour mb) || mb.m_destroyed)
                     {
                         continue;
@@ -364,6 +368,10 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb && !mb.m_destroyed)
                     {
                         Activate(mb);
+                    }
+                    else if (c is ParticleSystem ps)
+                    {
+                        ps.OnActivated();
                     }
                 }
             }
