@@ -263,7 +263,7 @@ namespace Hamugora.Player
             {
                 if (root.activeInHierarchy && Shows(root))
                 {
-                    Print(root, 0, 1, text);
+                    Print(root, 0, text);
                 }
             }
             return text.ToString().TrimEnd('\n');
@@ -271,7 +271,8 @@ namespace Hamugora.Player
 
         static bool Shows(GameObject i_go)
         {
-            if (!i_go.activeInHierarchy)
+            Vector3 scale = i_go.transform.localScale;
+            if (!i_go.activeInHierarchy || Math.Abs(scale.x) < 1e-4f || Math.Abs(scale.y) < 1e-4f)
             {
                 return false;
             }
@@ -289,44 +290,72 @@ namespace Hamugora.Player
             return false;
         }
 
-        static void Print(GameObject i_go, int i_depth, int i_count, StringBuilder o_text)
+        static void Print(GameObject i_go, int i_depth, StringBuilder o_text)
         {
-            o_text.Append(' ', i_depth * 2).Append(i_go.name);
-            if (i_count > 1)
-            {
-                o_text.Append(" x").Append(i_count);
-            }
-            o_text.Append(Describe(i_go)).Append('\n');
-            var children = new List<GameObject>();
+            o_text.Append(' ', i_depth * 2).Append(i_go.name).Append(Describe(i_go)).Append('\n');
+            var groups = new List<List<GameObject>>();
             foreach (Transform child in i_go.transform)
             {
-                if (Shows(child.gameObject))
+                if (!Shows(child.gameObject))
                 {
-                    children.Add(child.gameObject);
+                    continue;
+                }
+                string key = GroupKey(child.gameObject.name);
+                var group = groups.Find(g => GroupKey(g[0].name) == key);
+                if (group == null)
+                {
+                    groups.Add(new List<GameObject> { child.gameObject });
+                }
+                else
+                {
+                    group.Add(child.gameObject);
                 }
             }
-            for (int i = 0; i < children.Count;)
+            foreach (var group in groups)
             {
-                int same = 1;
-                while (i + same < children.Count && children[i + same].name == children[i].name && children[i].name.EndsWith("(Clone)", StringComparison.Ordinal))
+                if (group.Count < 4)
                 {
-                    ++same;
+                    group.ForEach(go => Print(go, i_depth + 1, o_text));
+                    continue;
                 }
-                Print(children[i], i_depth + 1, same, o_text);
-                i += same;
+                // many alike objects (hamsters, cards): one line for them, then what they show and how many show it
+                o_text.Append(' ', (i_depth + 1) * 2).Append(GroupKey(group[0].name)).Append(" x").Append(group.Count).Append('\n');
+                var lines = new List<string>();
+                var counts = new Dictionary<string, int>();
+                foreach (var go in group)
+                {
+                    var inner = new StringBuilder();
+                    Print(go, i_depth + 1, inner);
+                    foreach (string line in inner.ToString().Split('\n').Skip(1))
+                    {
+                        if (line.Length == 0) { continue; }
+                        if (!counts.ContainsKey(line)) { counts[line] = 0; lines.Add(line); }
+                        ++counts[line];
+                    }
+                }
+                foreach (string line in lines)
+                {
+                    o_text.Append(line).Append(counts[line] > 1 ? "  (x" + counts[line] + ")" : string.Empty).Append('\n');
+                }
             }
+        }
+
+        /// <summary>Names that differ only in their numbers belong together.</summary>
+        static string GroupKey(string i_name)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(i_name, "[0-9]+", "#");
         }
 
         static string Describe(GameObject i_go)
         {
             var parts = new StringBuilder();
             UILabel label = i_go.GetComponent<UILabel>();
-            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
+            if (label != null && label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
             {
                 parts.Append("  \"").Append(label.text.Replace("\n", "\\n")).Append('"');
             }
             UISprite sprite = i_go.GetComponent<UISprite>();
-            if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName))
+            if (sprite != null && sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName))
             {
                 parts.Append("  <").Append(sprite.spriteName).Append('>');
             }

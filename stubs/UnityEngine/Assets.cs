@@ -205,9 +205,7 @@ namespace UnityEngine
                     foreach (JsonElement c in components.EnumerateArray())
                     {
                         Type type = FindType(c.GetProperty("type").GetString());
-                        Component component = go.GetComponent(type) is Component existing && existing.GetType() == type
-                            ? existing
-                            : go.AddComponent(type);
+                        Component component = type == typeof(Transform) ? go.m_transform : go.AddComponent(type);
                         m_pending.Add((component, c, root));
                     }
                 }
