@@ -326,7 +326,7 @@ namespace Hamugora.Player
                 {
                     var inner = new StringBuilder();
                     Print(go, i_depth + 1, inner);
-                    foreach (string line in inner.ToString().Split('\n').Skip(1))
+                    foreach (string line in inner.ToString().Split('\n').Skip(1).Prepend(new string(' ', (i_depth + 2) * 2) + "(each)" + Describe(go)))
                     {
                         if (line.Length == 0) { continue; }
                         if (!counts.ContainsKey(line)) { counts[line] = 0; lines.Add(line); }
