@@ -235,6 +235,10 @@ public class UICamera : MonoBehaviour
         {
             return false;
         }
+        if (UIPanel.ClipsOut(i_collider.transform, i_world))
+        {
+            return false;
+        }
         Vector3 local = i_collider.transform.InverseTransformPoint(i_world);
         return local.x >= rect.x && local.x <= rect.z && local.y >= rect.y && local.y <= rect.w;
     }

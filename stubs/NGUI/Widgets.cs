@@ -173,6 +173,22 @@ public class UIPanel : UIRect
         set { mClipOffset = value; }
     }
 
+    /// <summary>Whether a world point lies outside the clip region of the nearest clipping panel above the object.</summary>
+    internal static bool ClipsOut(Transform i_transform, Vector3 i_world)
+    {
+        for (Transform t = i_transform.parent; t != null; t = t.parent)
+        {
+            UIPanel panel = t.GetComponent<UIPanel>();
+            if (panel != null && panel.mClipping != UIDrawCall.Clipping.None)
+            {
+                Vector4 clip = panel.finalClipRegion;
+                Vector3 local = t.InverseTransformPoint(i_world);
+                return Mathf.Abs(local.x - clip.x) > clip.z / 2f || Mathf.Abs(local.y - clip.y) > clip.w / 2f;
+            }
+        }
+        return false;
+    }
+
     /// <summary>The panel a widget draws in: the nearest one up the hierarchy.</summary>
     internal static UIPanel Find(Transform i_transform)
     {

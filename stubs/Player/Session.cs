@@ -60,6 +60,7 @@ namespace Hamugora.Player
                 case "touch": Touch(arg); break;
                 case "release": InputFrame.Release(); Step(); break;
                 case "shake": Shake(Seconds(arg)); break;
+                case "pinch": Pinch(Seconds(arg)); break;
                 case "back": InputFrame.KeyDown(KeyCode.Escape); Step(); break;
                 case "pause": Host.Broadcast("OnApplicationPause", true); break;
                 case "resume": Host.Broadcast("OnApplicationPause", false); Step(); break;
@@ -126,6 +127,20 @@ namespace Hamugora.Player
                 Step();
             }
             InputFrame.SetAcceleration(new Vector3(0, 0, -1));
+        }
+
+        /// <summary>Two fingers on the middle of the screen move apart (or together, for a negative distance) by that many pixels, then lift.</summary>
+        public void Pinch(float i_pixels)
+        {
+            var middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            const int FRAMES = 15;
+            for (int i = 0; i <= FRAMES + 1 && !Quit; ++i)
+            {
+                float half = (300f + i_pixels * Math.Min(i, FRAMES) / FRAMES) / 2f;
+                InputFrame.Fingers(new[] { middle - new Vector2(half, 0), middle + new Vector2(half, 0) },
+                    i == 0 ? TouchPhase.Began : i > FRAMES ? TouchPhase.Ended : TouchPhase.Moved);
+                Step();
+            }
         }
 
         bool PressOn(string i_name)
@@ -266,13 +281,19 @@ namespace Hamugora.Player
                     Print(root, 0, text);
                 }
             }
+            // the text the hamsters spell on the field, and how much of it they stand on
+            var font = GameSystem.CharacterFontTable.Instance;
+            if (GameSystem.GameVariable.SpawnHamsterAIs.Count > 0 && font.ValidText)
+            {
+                text.Append("ham text: \"").Append(font.Text.Replace("\n", "\\n")).Append("\" ").Append((int)(font.CompletionRate() * 100)).Append("% formed\n");
+            }
             return text.ToString().TrimEnd('\n');
         }
 
         static bool Shows(GameObject i_go)
         {
             Vector3 scale = i_go.transform.localScale;
-            if (!i_go.activeInHierarchy || Math.Abs(scale.x) < 1e-4f || Math.Abs(scale.y) < 1e-4f)
+            if (!i_go.activeInHierarchy || Math.Abs(scale.x) < 1e-4f || Math.Abs(scale.y) < 1e-4f || (i_go.GetComponent<UIWidget>() != null && UIPanel.ClipsOut(i_go.transform, i_go.transform.position)))
             {
                 return false;
             }
@@ -326,7 +347,7 @@ namespace Hamugora.Player
                 {
                     var inner = new StringBuilder();
                     Print(go, i_depth + 1, inner);
-                    foreach (string line in inner.ToString().Split('\n').Skip(1).Prepend(new string(' ', (i_depth + 2) * 2) + "(each)" + Describe(go)))
+                    foreach (string line in inner.ToString().Split('\n').Skip(1).Prepend(Describe(go).Length > 0 ? new string(' ', (i_depth + 2) * 2) + "(each)" + Describe(go) : string.Empty))
                     {
                         if (line.Length == 0) { continue; }
                         if (!counts.ContainsKey(line)) { counts[line] = 0; lines.Add(line); }

@@ -68,7 +68,7 @@ internal static class Everyplay
 		{
 			pairs.Add(pair.Key + "=" + pair.Value);
 		}
-		Debug.Log("Everyplay: share " + (s_hasRecording ? "the recording" : "no recording") + " " + string.Join(", ", pairs));
+		Debug.Log("Everyplay: share " + (s_hasRecording || s_recording ? "the recording" : "no recording") + " " + string.Join(", ", pairs));
 	}
 
 	public static void Show()

@@ -18,9 +18,21 @@ namespace Plugin
 				}
 			}
 			Debug.Log("Screenshot: saved the view of " + i_cameraObject.name + " (" + string.Join(", ", sprites) + ")");
-			if (i_onFinished != null)
+			// the capture ends on a later frame, as the device's does
+			i_cameraObject.AddComponent<CaptureEnd>().m_onFinished = i_onFinished;
+		}
+
+		private class CaptureEnd : MonoBehaviour
+		{
+			public Action m_onFinished;
+
+			private void Update()
 			{
-				i_onFinished();
+				Destroy(this);
+				if (m_onFinished != null)
+				{
+					m_onFinished();
+				}
 			}
 		}
 	}

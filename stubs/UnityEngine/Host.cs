@@ -787,6 +787,17 @@ namespace UnityEngine
             Input.s_acceleration = i_acceleration;
         }
 
+        /// <summary>Several fingers at once, as a pinch has them.</summary>
+        internal static void Fingers(Vector2[] i_screens, TouchPhase i_phase)
+        {
+            Input.s_touches = new Touch[i_screens.Length];
+            for (int i = 0; i < i_screens.Length; ++i)
+            {
+                Input.s_touches[i] = new Touch { fingerId = i, position = i_screens[i], phase = i_phase };
+            }
+            Input.s_mousePosition = i_screens[0];
+        }
+
         static void SetTouch(Vector2 i_screen, TouchPhase i_phase)
         {
             Input.s_touches = new[] { new Touch { fingerId = 0, position = i_screen, phase = i_phase } };
@@ -796,13 +807,15 @@ namespace UnityEngine
         /// <summary>After a frame: a new or moved touch stays still, a lifted one is gone, key presses are over.</summary>
         internal static void EndFrame()
         {
-            if (Input.s_touches.Length > 0)
+            var held = new List<Touch>();
+            foreach (Touch t in Input.s_touches)
             {
-                Touch t = Input.s_touches[0];
-                Input.s_touches = t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled
-                    ? new Touch[0]
-                    : new[] { new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary } };
+                if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
+                {
+                    held.Add(new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary });
+                }
             }
+            Input.s_touches = held.ToArray();
             Input.s_mouseDown = false;
             Input.s_mouseUp = false;
             Input.s_keysDown.Clear();

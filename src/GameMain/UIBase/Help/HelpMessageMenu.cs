@@ -1,0 +1,24 @@
+using GameSystem;
+using UnityEngine;
+
+namespace UI
+{
+    class HelpMessageMenu : HelpMenuBase
+    {
+        #region MonoBehavior
+        protected override void Awake()
+        {
+            base.Awake();
+            MessageWindow MSGWindow = MessageWindow.CreateWindow( EMessageWindowType.UpdateInformation, this.gameObject );
+            MSGWindow.Show();
+            MSGWindow.OnClosedCallback += OnClosedWindow;
+        }
+        #endregion
+        #region Event Method
+        private void OnClosedWindow( MessageWindow i_window )
+        {
+            OnReturn();
+        }
+        #endregion
+    }
+}
