@@ -378,7 +378,8 @@ namespace Hamugora.Player
             UISprite sprite = i_go.GetComponent<UISprite>();
             if (sprite != null && sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName))
             {
-                parts.Append("  <").Append(sprite.spriteName).Append('>');
+                // a sprite tinted black shows as a silhouette
+                parts.Append("  <").Append(sprite.spriteName).Append(sprite.color == Color.black ? " black>" : ">");
             }
             if (Tappable(i_go))
             {
