@@ -101,6 +101,15 @@ namespace Hamugora.Player
 
         public void Move(string i_name)
         {
+            // a screen point, as "touch" takes it, or an object
+            string[] xy = i_name.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                InputFrame.MoveTo(new Vector2(x, y));
+                Step();
+                return;
+            }
             GameObject target = Find(i_name);
             if (target == null)
             {
@@ -378,8 +387,15 @@ namespace Hamugora.Player
             UISprite sprite = i_go.GetComponent<UISprite>();
             if (sprite != null && sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName))
             {
-                // a sprite tinted black shows as a silhouette
-                parts.Append("  <").Append(sprite.spriteName).Append(sprite.color == Color.black ? " black>" : ">");
+                // a sprite tinted black shows as a silhouette; hamster skins share sprite names, their atlas tells them apart
+                parts.Append("  <").Append(sprite.spriteName)
+                    .Append(sprite.atlas != null && sprite.spriteName.StartsWith("ham", StringComparison.Ordinal) ? " " + sprite.atlas.name : string.Empty)
+                    .Append(sprite.color == Color.black ? " black>" : ">");
+            }
+            UIProgressBar bar = i_go.GetComponent<UIProgressBar>();
+            if (bar != null)
+            {
+                parts.Append("  (").Append((int)Math.Round(bar.value * 100)).Append("%)");
             }
             if (Tappable(i_go))
             {

@@ -38,6 +38,10 @@ namespace Hamugora.Tests
             Assert.True(timer.IsOver());
             Assert.Equal(1f, timer.TimePercent);
             Assert.Equal(1, calls);
+            // a stopped timer is never over, as the spawners rely on
+            timer.Active = false;
+            Assert.False(timer.IsOver());
+            timer.Active = true;
             timer.Reset();
             Assert.False(timer.IsOver());
         }

@@ -62,6 +62,8 @@ namespace Hamugora.Tests
                 }
             }
             Host.Reset();
+            // the same dice each run, so a test that passes once passes always
+            UnityEngine.Random.Seed(20261210);
         }
 
         /// <summary>A text table as Resources.Load gives it.</summary>

@@ -118,9 +118,12 @@ namespace Vallara
             }
         }
 
+        /// <summary>
+        /// 止めているタイマーは時間切れにならない
+        /// </summary>
         public bool IsOver()
         {
-            return m_timeElapsed >= m_timeDuration;
+            return m_active && m_timeElapsed >= m_timeDuration;
         }
     }
 }
