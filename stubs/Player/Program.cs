@@ -11,9 +11,16 @@ namespace Hamugora.Player
             bool fresh = Array.IndexOf(i_args, "--fresh") >= 0;
             if (fresh)
             {
-                string folder = Path.Combine(Path.GetTempPath(), "hamugora-" + Guid.NewGuid().ToString("N"));
+                // an empty save: in $HAMUGORA_DATA when set (so the next launch can go on from it), else in a new folder
+                string folder = Environment.GetEnvironmentVariable("HAMUGORA_DATA");
+                if (string.IsNullOrEmpty(folder))
+                {
+                    folder = Path.Combine(Path.GetTempPath(), "hamugora-" + Guid.NewGuid().ToString("N"));
+                    Environment.SetEnvironmentVariable("HAMUGORA_DATA", folder);
+                }
                 Directory.CreateDirectory(folder);
-                Environment.SetEnvironmentVariable("HAMUGORA_DATA", folder);
+                File.Delete(Path.Combine(folder, "PlayerPrefs.txt"));
+                Console.WriteLine("Save folder: " + folder);
             }
 
             var session = new Session(Console.WriteLine);

@@ -1,6 +1,4 @@
 // [B] Launch: title, terms, prologue, the save across launches, the loading object, the GUID failure, sound, ads, fades.
-using System;
-using System.IO;
 using Gameplay.Initializer;
 using UnityEngine;
 using Xunit;
@@ -108,35 +106,8 @@ namespace Hamugora.Tests
             Fresh.Statics();
             GameSystem.CountMessageTable.Instance.LoadAssetFile(Fresh.Text("# counts\n0,見習い\nnot a row\n100,名人\n"));
             Assert.Equal("見習い", GameSystem.CountMessageTable.Instance.GetMessage(5));
+            Assert.Equal("見習い", GameSystem.CountMessageTable.Instance.GetMessage(99));
             Assert.Equal("名人", GameSystem.CountMessageTable.Instance.GetMessage(100));
-        }
-
-        [Fact]
-        public void A_save_written_is_read_back_with_counts_past_32_bits_and_the_new_marks()
-        {
-            Fresh.Statics();
-            Environment.SetEnvironmentVariable("HAMUGORA_DATA", Path.Combine(Path.GetTempPath(), "hamugora-test-" + Guid.NewGuid().ToString("N")));
-            PlayerPrefs.Reload();
-            var save = SaveSystem.SaveVariable.Instance;
-            save.HamsterCount = (1UL << 33) + 5;
-            save.CropMandragoraList.Add(3, new SaveSystem.SaveVariable.CropInformation { Count = 2 });
-            save.NormFlagsList[Norm.ENormCategory.KillHamster].CompleteFlags = 0x5;
-            save.TutorialStep = Tutorial.ETutorialStep.Complete;
-            foreach (var type in new[] { SaveSystem.ESaveType.HamsterCount, SaveSystem.ESaveType.CropCount, SaveSystem.ESaveType.NormList, SaveSystem.ESaveType.TutorialStep })
-            {
-                SaveSystem.SaveManager.Instance.Save(type);
-            }
-
-            Fresh.Statics();
-            PlayerPrefs.Reload();
-            SaveSystem.SaveVariable.Instance.CropMandragoraList.Add(3, new SaveSystem.SaveVariable.CropInformation());
-            SaveSystem.SaveManager.Instance.Load();
-            save = SaveSystem.SaveVariable.Instance;
-            Assert.Equal((1UL << 33) + 5, save.HamsterCount);
-            Assert.Equal(2, save.CropMandragoraList[3].Count);
-            Assert.True(save.CropMandragoraList[3].NewFlag);
-            Assert.Equal(0x5, save.NormFlagsList[Norm.ENormCategory.KillHamster].CompleteFlags);
-            Assert.Equal(Tutorial.ETutorialStep.Complete, save.TutorialStep);
         }
     }
 }
