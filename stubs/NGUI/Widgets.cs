@@ -173,20 +173,17 @@ public class UIPanel : UIRect
         set { mClipOffset = value; }
     }
 
-    /// <summary>Whether a world point lies outside the clip region of the nearest clipping panel above the object.</summary>
+    /// <summary>Whether a world point lies outside the clip region of the panel the object draws in (the one above it).</summary>
     internal static bool ClipsOut(Transform i_transform, Vector3 i_world)
     {
-        for (Transform t = i_transform.parent; t != null; t = t.parent)
+        UIPanel panel = Find(i_transform.parent);
+        if (panel == null || panel.mClipping == UIDrawCall.Clipping.None)
         {
-            UIPanel panel = t.GetComponent<UIPanel>();
-            if (panel != null && panel.mClipping != UIDrawCall.Clipping.None)
-            {
-                Vector4 clip = panel.finalClipRegion;
-                Vector3 local = t.InverseTransformPoint(i_world);
-                return Mathf.Abs(local.x - clip.x) > clip.z / 2f || Mathf.Abs(local.y - clip.y) > clip.w / 2f;
-            }
+            return false;
         }
-        return false;
+        Vector4 clip = panel.finalClipRegion;
+        Vector3 local = panel.transform.InverseTransformPoint(i_world);
+        return Mathf.Abs(local.x - clip.x) > clip.z / 2f || Mathf.Abs(local.y - clip.y) > clip.w / 2f;
     }
 
     /// <summary>The panel a widget draws in: the nearest one up the hierarchy.</summary>

@@ -75,9 +75,29 @@ namespace Hamugora.Player
             return float.Parse(i_arg, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>How many frames the time given lasts, at least one.</summary>
+        static int Frames(float i_seconds)
+        {
+            return Math.Max(1, (int)Math.Round(i_seconds / Host.FrameTime));
+        }
+
+        /// <summary>A screen point written "X Y".</summary>
+        static bool TryPoint(string i_arg, out Vector2 o_point)
+        {
+            string[] xy = i_arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            o_point = Vector2.zero;
+            if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            {
+                return false;
+            }
+            o_point = new Vector2(x, y);
+            return true;
+        }
+
         public void Wait(float i_seconds)
         {
-            int frames = Math.Max(1, (int)Math.Round(i_seconds / Host.FrameTime));
+            int frames = Frames(i_seconds);
             for (int i = 0; i < frames && !Quit; ++i)
             {
                 Step();
@@ -102,11 +122,9 @@ namespace Hamugora.Player
         public void Move(string i_name)
         {
             // a screen point, as "touch" takes it, or an object
-            string[] xy = i_name.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
-                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+            if (TryPoint(i_name, out Vector2 point))
             {
-                InputFrame.MoveTo(new Vector2(x, y));
+                InputFrame.MoveTo(point);
                 Step();
                 return;
             }
@@ -121,15 +139,19 @@ namespace Hamugora.Player
 
         void Touch(string i_arg)
         {
-            string[] xy = i_arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            InputFrame.Press(new Vector2(Seconds(xy[0]), Seconds(xy[1])));
+            if (!TryPoint(i_arg, out Vector2 point))
+            {
+                m_output("(not a screen point: " + i_arg + ")");
+                return;
+            }
+            InputFrame.Press(point);
             Step();
         }
 
         /// <summary>Shakes the phone: the tilt swings hard each frame for the time given.</summary>
         public void Shake(float i_seconds)
         {
-            int frames = Math.Max(1, (int)Math.Round(i_seconds / Host.FrameTime));
+            int frames = Frames(i_seconds);
             for (int i = 0; i < frames && !Quit; ++i)
             {
                 InputFrame.SetAcceleration(new Vector3(0, i % 2 == 0 ? 2.5f : -2.5f, -1));

@@ -71,15 +71,6 @@ namespace Hamugora.Tests
         {
             return new TextAsset { m_text = i_text, m_bytes = Encoding.UTF8.GetBytes(i_text) };
         }
-
-        /// <summary>Runs frames for the time given, as the Player's wait does.</summary>
-        public static void Frames(float i_seconds)
-        {
-            for (float t = 0; t < i_seconds; t += Host.FrameTime)
-            {
-                Host.Step();
-            }
-        }
     }
 
     /// <summary>One launch of the game through the Player's session, on a save folder of its own.</summary>

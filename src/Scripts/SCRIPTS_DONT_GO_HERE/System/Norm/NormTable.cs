@@ -159,16 +159,8 @@ namespace Norm
         /// </summary>
         public void UpdateNorm_CropMandragora()
         {
-            ulong kinds = 0;
-            foreach (SaveVariable.CropInformation crop in SaveVariable.Instance.CropMandragoraList.Values)
-            {
-                if (crop.Count > 0)
-                {
-                    ++kinds;
-                }
-            }
             UpdateNorm(ENormCategory.Crop, SaveVariable.Instance.GetCropCount());
-            UpdateNorm(ENormCategory.Mandragora, kinds);
+            UpdateNorm(ENormCategory.Mandragora, (ulong)Mandragora.MandragoraTable.Instance.FindCropedMandragoraList().Count);
         }
 
         /// <summary>
