@@ -31,14 +31,16 @@ namespace Hamugora.Tests
             i_game.Do("tap Touch", "wait 1", "tap Touch", "wait 2", "tap Farm", "wait 3");
         }
 
-        static void FarmTutorial(GameRun i_game)
+        static void FarmTutorial(GameRun i_game, params string[] i_beforeField)
         {
             i_game.Do("tap Touch", "wait 2", "press HiSpeed", "move Row(Clone)_00", "release", "wait 2", "tap Touch", "wait 1", "tap Touch", "wait 2");
             for (int w = 0; w < 6; ++w)
             {
                 i_game.Do("tap Point_H00W0" + w + "/Mandragora(Clone)", "wait 0.5");
             }
-            i_game.Do("wait 3", "tap Touch", "wait 2", "tap Field", "wait 3");
+            i_game.Do("wait 3", "tap Touch", "wait 2");
+            i_game.Do(i_beforeField);
+            i_game.Do("tap Field", "wait 3");
         }
 
         [Fact]
@@ -104,6 +106,21 @@ namespace Hamugora.Tests
             Assert.Equal(ETutorialStep.Complete, Save.TutorialStep);
             Assert.Contains("FieldMainMenu(Clone)", game.Show());
             Assert.NotEmpty(NormTable.Instance.GetShowNormList(ENormCategory.KillHamster));
+        }
+
+        [Fact]
+        public void The_tutorial_menus_leave_live_only_the_buttons_the_tutorial_leads_on_with()
+        {
+            var game = ToTutorialField();
+            ToFarm(game);
+            FarmTutorial(game, "tap PictureBook", "wait 2");
+            Assert.Equal(ETutorialStep.HamSerch, Save.TutorialStep);
+            game.Do("wait 8", "tap Touch", "wait 1", "tap Touch", "wait 2", "tap Ana", "wait 2");
+            foreach (string button in new[] { "Menu", "Adage", "LuckyItem", "WebTab", "Return" })
+            {
+                game.Do("tap " + button, "wait 2");
+                Assert.Contains("FieldTutorialSelectAnaMenu(Clone)", game.Show());
+            }
         }
 
         [Fact]
