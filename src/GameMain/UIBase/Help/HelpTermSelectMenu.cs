@@ -13,7 +13,14 @@ namespace UI
 
         public void OnPrivacyPolicy()
         {
-            MessageWindow.CreateWindow( EMessageWindowType.PrivacyPolicy, this.gameObject ).Show();
+            MessageWindow window = MessageWindow.CreateWindow( EMessageWindowType.PrivacyPolicy, this.gameObject );
+            window.Show();
+            window.OnClosedCallback += OnClosedWindow;
+        }
+
+        private void OnClosedWindow( MessageWindow i_window )
+        {
+            Object.Destroy( i_window.gameObject );
         }
         #endregion
     }
