@@ -61,10 +61,10 @@ namespace Hamugora.Tests
             SaveVariable.Instance.PlayerKilledHamsterCount = 1;
             NormTable.Instance.UpdateNorm_KillHamster();
             Assert.Equal(new[] { "つぶせ" }, NormTable.Instance.GetCompletedNormList(ENormCategory.KillHamster).ConvertAll(n => n.Title));
-            Assert.Empty(NormTable.Instance.GetShowNormList(ENormCategory.KillHamster));
-
-            NormTable.Instance.UpdateNormList();
-            Assert.Equal(new[] { "もっとつぶせ" }, NormTable.Instance.GetShowNormList(ENormCategory.KillHamster).ConvertAll(n => n.Title));
+            // the next one shows at once, new
+            shown = NormTable.Instance.GetShowNormList(ENormCategory.KillHamster);
+            Assert.Equal(new[] { "もっとつぶせ" }, shown.ConvertAll(n => n.Title));
+            Assert.True(NormTable.Instance.IsNewNorm(shown[0]));
         }
 
         [Fact]

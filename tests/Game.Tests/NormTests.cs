@@ -49,11 +49,14 @@ namespace Hamugora.Tests
             Assert.Contains("Flurry: TaskCompleted KillHamster_00", log);
             Assert.Contains("\"ぷちっ\"", game.Show());
             Assert.Contains("ノルマ達成！", game.Show());
+            // ten and more squashed: the norm the first one brings is done at once too
+            Assert.True(SaveVariable.Instance.PlayerKilledHamsterCount >= 10);
+            Assert.Contains("Flurry: TaskCompleted KillHamster_01", log);
 
             game = game.Relaunch();
             game.ToField();
-            Assert.Contains(NormTable.Instance.GetCompletedNormList(ENormCategory.KillHamster), n => n.Title == "ぷちっ");
-            game.Do("tap Norm", "wait 1.5");
+            Assert.Equal(new[] { "ぷちっ", "ぷちぷちっ" }, NormTable.Instance.GetCompletedNormList(ENormCategory.KillHamster).ConvertAll(n => n.Title));
+            game.Do("tap Norm", "wait 1.5", "tap CompletedTab", "wait 0.5");
             Assert.Contains("\"ぷちぷちっ\"", game.Show());
         }
 

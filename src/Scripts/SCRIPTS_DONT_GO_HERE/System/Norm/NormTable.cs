@@ -197,16 +197,14 @@ namespace Norm
         }
 
         /// <summary>
-        /// 表示中のノルマで、回数が目標に届いたものを達成する
+        /// 表示中のノルマで、回数が目標に届いたものを達成する (達成で出た次のノルマもすぐ確かめる)
         /// </summary>
         private void UpdateNorm(ENormCategory i_category, ulong i_count)
         {
-            foreach (NormInformation info in GetShowNormList(i_category))
+            NormInformation info;
+            while ((info = GetShowNormList(i_category).Find((NormInformation norm) => i_count >= norm.Target)) != null)
             {
-                if (i_count >= info.Target)
-                {
-                    Complete(info);
-                }
+                Complete(info);
             }
         }
 
@@ -220,6 +218,7 @@ namespace Norm
             data.ShowFlags |= Bit(i_info);
             data.CompleteFlags |= Bit(i_info);
             data.NewFlags &= ~Bit(i_info);
+            UpdateNormList();
 
             if (UI.NormMessageManager.Instance != null)
             {
