@@ -154,6 +154,8 @@ namespace UnityEngine
         [SerializeField]
         bool m_mute;
         double m_endTime = -1;
+        // what was played loops: the flag set since does not change it
+        bool m_playedLoop;
 
         public AudioClip clip
         {
@@ -185,7 +187,7 @@ namespace UnityEngine
             set { m_mute = value; }
         }
 
-        public bool isPlaying => m_endTime >= 0 && (m_loop || Host.s_time < m_endTime);
+        public bool isPlaying => m_endTime >= 0 && (m_playedLoop || Host.s_time < m_endTime);
 
         public void Play()
         {
@@ -194,6 +196,7 @@ namespace UnityEngine
                 return;
             }
             m_endTime = Host.s_time + m_clip.m_length / Math.Max(0.01f, Math.Abs(m_pitch));
+            m_playedLoop = m_loop;
             if (!m_mute && m_volume > 0f)
             {
                 Host.Print("Sound: " + (m_loop ? "loop " : "play ") + m_clip.name);
