@@ -189,6 +189,24 @@ namespace Hamugora.Tests
         }
 
         [Fact]
+        public void Every_ufo_level_asks_for_at_most_eight_tenths_of_the_hamsters_it_sends_of_its_ufos_kinds()
+        {
+            Fresh.Statics();
+            Storage.LoadAssetFile(Resources.Load("ExternalData/UFOMinigameTable") as TextAsset, EMinigameType.UFO);
+            Storage.CurrentMinigameType = EMinigameType.UFO;
+            int targets = ((GameObject)Resources.Load("Minigame/UFO/UFOMinigame")).GetComponentsInChildren<TargetUFOWidget>().Length;
+            for (int level = 1; level <= MinigameStorage.DEFAULT_DATASIZE; ++level)
+            {
+                Storage.CurrentLevel = level;
+                var data = Storage.GetCurrentMinigameData<UFOMinigameLevelData>();
+                // one object each spawn time on average; a seed, or a hamster of a kind no UFO takes, cannot score
+                float hamsters = data.GameTime / ((data.SetTimeMin + data.SetTimeMax) / 2f) * (1f - data.SeedOdds)
+                    * (data.HamTypeCount > targets ? targets / (targets + 1f) : 1f);
+                Assert.True(data.GoalScore <= 0.8f * hamsters, "level " + level + ": goal " + data.GoalScore + " of " + hamsters);
+            }
+        }
+
+        [Fact]
         public void The_ufo_increase_grows_with_the_bet_by_plus_or_by_power()
         {
             Fresh.Statics();
