@@ -170,12 +170,16 @@ namespace Hamugora.Tests
         }
 
         [Fact]
-        public void The_noah_button_stays_hidden_without_offers()
+        public void The_title_shows_the_noah_banner_and_the_noah_button_opens_the_offer_wall_for_this_install()
         {
             var game = GameRun.AfterTutorial(500);
-            game.ToField();
-            Assert.Contains("FieldMainMenu(Clone)", game.Show());
-            Assert.DoesNotContain("Noah", game.Show());
+            Assert.Contains("Noah: banner S_MULTIPLE shown", game.Do("wait 2"));
+            Assert.Contains("Noah: banner closed", game.Do("tap Start(Clone)", "wait 1.5", "tap Agree", "wait 2.5"));
+            Assert.Contains("Noah  <btn_noah>  [tap]", game.Show());
+            string guid = GameSystem.Social.NoahManager.Instance.GUID;
+            Assert.Equal(guid, PlayerPrefs.GetString("HamugoraGameServerLib_GUID"));
+            Assert.Contains("Noah: offer wall opened for " + guid, game.Do("tap Noah", "wait 1"));
+            Assert.Equal(500UL, Save.HamsterCount);
         }
 
         [Fact]
