@@ -85,10 +85,14 @@ public class UICamera : MonoBehaviour
 {
     public static Camera currentCamera;
 
+    /// <summary>A touch that moved further than this (in pixels) was a drag, not a click.</summary>
+    const float CLICK_THRESHOLD = 40f;
+
     static GameObject s_hovered;
     static int s_hoveredFrame = -1;
     static int s_processedFrame = -1;
     static GameObject s_pressed;
+    static Vector2 s_pressPosition;
     static Vector2 s_lastPosition;
 
     public LayerMask eventReceiverMask = -1;
@@ -135,11 +139,15 @@ public class UICamera : MonoBehaviour
         {
             case TouchPhase.Began:
                 s_pressed = hit;
-                s_lastPosition = touch.position;
+                s_pressPosition = s_lastPosition = touch.position;
                 Notify(s_pressed, "OnPress", true);
                 break;
             case TouchPhase.Moved:
-                Notify(s_pressed, "OnDrag", touch.position - s_lastPosition);
+                // with a second finger down it is a pinch, whose fingers' drags cancel out
+                if (Input.touchCount == 1)
+                {
+                    Notify(s_pressed, "OnDrag", touch.position - s_lastPosition);
+                }
                 s_lastPosition = touch.position;
                 break;
             case TouchPhase.Ended:
@@ -147,10 +155,9 @@ public class UICamera : MonoBehaviour
                 GameObject pressed = s_pressed;
                 s_pressed = null;
                 Notify(pressed, "OnPress", false);
-                if (pressed != null && pressed == hit && touch.phase == TouchPhase.Ended)
+                if (pressed != null && pressed == hit && touch.phase == TouchPhase.Ended && (touch.position - s_pressPosition).magnitude < CLICK_THRESHOLD)
                 {
                     Notify(pressed, "OnClick", null);
-                    UICenterOnChild.OnChildClicked(pressed);
                 }
                 break;
         }

@@ -1,5 +1,6 @@
-// Stand-in for NGUI's layout helpers: UIGrid lays its children out, UIScrollView keeps its panel within the content,
-// UICenterOnChild centres a child (and calls back as the spring would), UIWrapContent, UIProgressBar and UISlider keep values.
+// Stand-in for NGUI's layout helpers: UIGrid lays its children out, UIScrollView moves with a drag (handed on by
+// UIDragScrollView) and keeps its panel within the content, UICenterOnChild centres a child (and calls back as the
+// spring would), also when a drag ends; UIWrapContent, UIProgressBar and UISlider keep values.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -107,14 +108,69 @@ public class UIGrid : UIWidgetContainer
 
 public class UIScrollView : MonoBehaviour
 {
+    public delegate void OnDragNotification();
+
     /// <summary>NGUI's Movement: 0 horizontal (its default), 1 vertical, 2 unrestricted.</summary>
     [SerializeField]
     internal int movement;
+
+    public OnDragNotification onDragFinished;
+
+    bool mPressed;
+    bool mDragged;
+    // a child was centred since the drag ended: in NGUI its spring replaces the one that restricts
+    internal bool mCentred;
 
     public UIPanel panel => GetComponent<UIPanel>();
 
     internal bool CanMoveHorizontally => movement != 1;
     internal bool CanMoveVertically => movement != 0;
+
+    /// <summary>A touch on the view (or an item handing it on) begins or ends; a drag that ends is kept within bounds.</summary>
+    internal void Press(bool i_pressed)
+    {
+        if (!enabled)
+        {
+            return;
+        }
+        if (i_pressed)
+        {
+            mPressed = true;
+            mDragged = false;
+            return;
+        }
+        bool dragged = mPressed && mDragged;
+        mPressed = false;
+        if (!dragged)
+        {
+            return;
+        }
+        mCentred = false;
+        onDragFinished?.Invoke();
+        if (!mCentred)
+        {
+            RestrictWithinBounds(false);
+        }
+    }
+
+    /// <summary>Moves the view with the touch: its transform and its panel's clip offset together, along its movement.</summary>
+    internal void Drag(Vector2 i_screenDelta)
+    {
+        Camera cam = UICamera.currentCamera;
+        if (!enabled || !mPressed || cam == null)
+        {
+            return;
+        }
+        Transform parent = transform.parent;
+        Vector3 from = cam.ScreenToWorldPoint(Vector3.zero), to = cam.ScreenToWorldPoint(i_screenDelta);
+        Vector3 offset = parent != null ? parent.InverseTransformPoint(to) - parent.InverseTransformPoint(from) : to - from;
+        if (!CanMoveHorizontally) { offset.x = 0; }
+        if (!CanMoveVertically) { offset.y = 0; }
+        offset.z = 0;
+        transform.localPosition += offset;
+        panel.clipOffset -= new Vector2(offset.x, offset.y);
+        mDragged = true;
+    }
 
     /// <summary>Moves the panel back so its clip region stays over the widgets it holds.</summary>
     public bool RestrictWithinBounds(bool instant)
@@ -139,20 +195,19 @@ public class UIScrollView : MonoBehaviour
         return true;
     }
 
-    /// <summary>NGUIMath.ConstrainRect on one axis: the move that keeps the area inside the content.</summary>
+    /// <summary>How far the content must move on one axis: content larger than the area covers it, smaller content stays inside it.</summary>
     static float Constrain(float i_min, float i_max, float i_areaMin, float i_areaMax)
     {
-        float content = i_areaMax - i_areaMin, area = i_max - i_min;
-        if (content > area)
+        bool larger = i_max - i_min >= i_areaMax - i_areaMin;
+        if (larger ? i_min > i_areaMin : i_min < i_areaMin)
         {
-            float diff = content - area;
-            i_areaMin += diff;
-            i_areaMax -= diff;
+            return i_areaMin - i_min;
         }
-        float offset = 0f;
-        if (i_min < i_areaMin) { offset += i_areaMin - i_min; }
-        if (i_max > i_areaMax) { offset -= i_max - i_areaMax; }
-        return -offset;
+        if (larger ? i_max < i_areaMax : i_max > i_areaMax)
+        {
+            return i_areaMax - i_max;
+        }
+        return 0f;
     }
 
     bool ContentBounds(out Vector2 o_min, out Vector2 o_max)
@@ -175,6 +230,40 @@ public class UIScrollView : MonoBehaviour
     }
 }
 
+/// <summary>On an item's collider: hands its press and drag to the scroll view it lies in.</summary>
+public class UIDragScrollView : MonoBehaviour
+{
+    UIScrollView mScrollView;
+
+    UIScrollView ScrollView
+    {
+        get
+        {
+            for (Transform t = transform; mScrollView == null && t != null; t = t.parent)
+            {
+                mScrollView = t.GetComponent<UIScrollView>();
+            }
+            return mScrollView;
+        }
+    }
+
+    void OnPress(bool isPressed)
+    {
+        if (enabled && ScrollView != null)
+        {
+            ScrollView.Press(isPressed);
+        }
+    }
+
+    void OnDrag(Vector2 delta)
+    {
+        if (enabled && ScrollView != null)
+        {
+            ScrollView.Drag(delta);
+        }
+    }
+}
+
 public class UICenterOnChild : MonoBehaviour
 {
     public SpringPanel.OnFinished onFinished;
@@ -186,6 +275,13 @@ public class UICenterOnChild : MonoBehaviour
 
     void Start()
     {
+        UIPanel panel = UIPanel.Find(transform);
+        UIScrollView scroll = panel != null ? panel.GetComponent<UIScrollView>() : null;
+        if (scroll != null)
+        {
+            // a drag of the scroll view ends on the nearest child
+            scroll.onDragFinished += Recenter;
+        }
         if (mCenteredObject == null)
         {
             Recenter();
@@ -218,6 +314,7 @@ public class UICenterOnChild : MonoBehaviour
             UIScrollView scroll = panel.GetComponent<UIScrollView>();
             if (scroll != null && !scroll.CanMoveHorizontally) { offset.x = 0; }
             if (scroll != null && !scroll.CanMoveVertically) { offset.y = 0; }
+            if (scroll != null) { scroll.mCentred = true; }
             offset.z = 0;
             panelTrans.localPosition -= offset;
             panel.clipOffset += new Vector2(offset.x, offset.y);
@@ -248,20 +345,6 @@ public class UICenterOnChild : MonoBehaviour
         if (closest != null)
         {
             CenterOn(closest);
-        }
-    }
-
-    /// <summary>A tapped child of a centring grid (or something inside one) is centred, as NGUI's UICenterOnClick does.</summary>
-    internal static void OnChildClicked(GameObject i_clicked)
-    {
-        for (Transform t = i_clicked.transform; t != null && t.parent != null; t = t.parent)
-        {
-            UICenterOnChild center = t.parent.GetComponent<UICenterOnChild>();
-            if (center != null && center.enabled)
-            {
-                center.CenterOn(t);
-                return;
-            }
         }
     }
 }

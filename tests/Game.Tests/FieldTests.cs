@@ -65,6 +65,33 @@ namespace Hamugora.Tests
         }
 
         [Fact]
+        public void Zoomed_in_a_drag_pans_the_field_to_squash_hamsters_past_the_screen_edge_and_zoomed_out_it_stays_put()
+        {
+            var game = GameRun.AfterTutorial(3000);
+            game.ToField();
+            game.Do("pinch 600", "wait 0.1", "pinch 600", "wait 0.1");
+            // the hamster furthest right stands past the right edge of the screen, out of a finger's reach
+            Character.HamsterAI far = GameVariable.SpawnHamsterAIs.OrderByDescending(ai => ai.transform.position.x).First();
+            Vector3 p = far.transform.position;
+            Assert.True(p.x > 320);
+            game.Do(string.Format("touch 639 {0}", 568 + p.y), "wait 2", "release", "wait 1");
+            Assert.False(far == null);
+            game.Do("touch 320 600", "move 20 600", "release", "wait 0.1");
+            p = far.transform.position;
+            Assert.InRange(p.x, -320f, 320f);
+            game.Do(string.Format("touch {0} {1}", 320 + p.x, 568 + p.y), "wait 2", "release", "wait 1");
+            Assert.True(far == null);
+
+            Transform panel = game.Find<Transform>("FieldManager(Clone)/Panel"), field = game.Find<Transform>("FieldManager(Clone)/Panel/Field");
+            for (int i = 0; i < 10 && field.localScale.x > 0.25f; ++i)
+            {
+                game.Do("pinch -300", "wait 0.1");
+            }
+            game.Do("touch 320 600", "move 20 600", "release", "wait 0.1");
+            Assert.Equal(0f, panel.localPosition.x);
+        }
+
+        [Fact]
         public void The_whistle_lines_every_hamster_up_and_completes_its_norm()
         {
             var game = GameRun.AfterTutorial(3000);

@@ -47,16 +47,20 @@ namespace Hamugora.Tests
         }
 
         [Fact]
-        public void A_bet_over_the_hamsters_owned_is_refused_and_a_bet_within_them_starts_the_game()
+        public void A_bet_and_a_level_dragged_into_the_middle_are_chosen_and_a_bet_over_the_hamsters_owned_is_refused()
         {
             var game = ToSetting("UFO", 500);
             game.Do("tap Start", "wait 1");
             Assert.Contains("ハムスターの数が\\n足りません。", game.Show());
 
             game = ToSetting("UFO", 50000);
-            game.Do("tap BetItem_01", "wait 0.5", "tap BetItem_02", "wait 0.5");
-            Assert.Equal("30", game.Find<UILabel>("Increase/Value").text);  // 100,000 refused: back to the 10,000 bet
-            game.Do("tap Ones/ScrollView/Wrap/07_Number_03", "wait 0.5");
+            // the bet strip one item (180) to the left, twice: 100,000 is refused, back to the 10,000 bet
+            game.Do("touch 400 428", "move 220 428", "release", "wait 0.5");
+            Assert.Equal("30", game.Find<UILabel>("Increase/Value").text);
+            game.Do("touch 400 428", "move 220 428", "release", "wait 0.5");
+            Assert.Equal("30", game.Find<UILabel>("Increase/Value").text);
+            // the ones of the level two digits (40 each) down, left a little short: it centres on 3
+            game.Do("touch 360 738", "move 360 670", "release", "wait 0.5");
             Assert.Equal("50", game.Find<UILabel>("Increase/Value").text);
             string log = game.Do("tap Start", "wait 0.5");
             Assert.Contains("Flurry: StartMinigame ID=0 Level=3", log);

@@ -1,4 +1,8 @@
 // [D] Norms and rewards: the norm menu, completion banners, unlocking and saving rewards.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Norm;
 using SaveSystem;
 using UnityEngine;
@@ -38,6 +42,29 @@ namespace Hamugora.Tests
             Assert.DoesNotContain("NewMark", game.Show());
             game.Do("tap Return", "wait 1");
             Assert.Contains("FieldMainMenu(Clone)", game.Show());
+        }
+
+        [Fact]
+        public void Dragging_the_norm_list_up_brings_each_open_norm_into_view_until_the_last_row()
+        {
+            var game = GameRun.AfterTutorial(300);
+            game.ToField();
+            game.Do("tap Norm", "wait 1.5");
+            Func<IEnumerable<string>> shown = () => Regex.Matches(game.Show(), "\n\\s*Title  \"([^\"]*)\"").Select(m => m.Groups[1].Value);
+            var first = shown().ToList();
+            var seen = new HashSet<string>(first);
+            var open = Enum.GetValues(typeof(ENormCategory)).Cast<ENormCategory>().SelectMany(c => NormTable.Instance.GetShowNormList(c)).Select(n => n.Title).ToList();
+            Assert.True(seen.Count < open.Count);
+            // pulled down past its top, it comes back when let go
+            game.Do("touch 320 900", "move 320 400", "release", "wait 0.5");
+            Assert.Equal(first.Take(5), shown().Take(5));
+            for (int i = 0; i < 4; ++i)
+            {
+                // two rows (130 each) a drag
+                game.Do("touch 320 400", "move 320 660", "release", "wait 0.5");
+                seen.UnionWith(shown());
+            }
+            Assert.Equal(open.OrderBy(t => t), seen.OrderBy(t => t));
         }
 
         [Fact]
