@@ -167,9 +167,15 @@ public class UIScrollView : MonoBehaviour
         if (!CanMoveHorizontally) { offset.x = 0; }
         if (!CanMoveVertically) { offset.y = 0; }
         offset.z = 0;
-        transform.localPosition += offset;
-        panel.clipOffset -= new Vector2(offset.x, offset.y);
+        MoveRelative(offset);
         mDragged = true;
+    }
+
+    /// <summary>Moves the content by the offset in its parent's space: the transform one way, the panel's clip offset the other.</summary>
+    void MoveRelative(Vector3 i_offset)
+    {
+        transform.localPosition += i_offset;
+        panel.clipOffset -= new Vector2(i_offset.x, i_offset.y);
     }
 
     /// <summary>Moves the panel back so its clip region stays over the widgets it holds.</summary>
@@ -190,8 +196,7 @@ public class UIScrollView : MonoBehaviour
         {
             return false;
         }
-        transform.localPosition += new Vector3(offset.x, offset.y, 0);
-        p.clipOffset -= offset;
+        MoveRelative(offset);
         return true;
     }
 
