@@ -101,8 +101,9 @@ namespace Hamugora.Tests
             Assert.Contains("Sound: play Whistle", log);
             Assert.Contains("Flurry: TaskCompleted Tutorial_01", log);
             Assert.All(GameVariable.SpawnHamsterAIs, ai => Assert.True(ai.IsFont()));
-            // more hamsters than dots: every dot is taken
+            // more hamsters than dots: every dot is taken, and the text stays complete
             Assert.Equal(Dots().Count, GameVariable.SpawnHamsterAIs.Select(ai => new Vector2(ai.transform.localPosition.x, ai.transform.localPosition.y)).Distinct().Count());
+            Assert.True(CharacterFontTable.Instance.IsCompleteText());
         }
 
         /// <summary>Every dot of the ham text on the field.</summary>
@@ -224,6 +225,14 @@ namespace Hamugora.Tests
             Assert.Equal(100UL + reserve, Save.HamsterCount);
             Assert.Equal(reserve, Save.AddHamsterCount);
             Assert.Equal(0UL, CropStorage.Instance.ComputeReserveAddCount());
+
+            // a menu without a shot field, which it allows, still counts up and ends
+            game = GameRun.AfterTutorial(100, () => PlayerPrefs.SetInt("CropStorage_001", 2));
+            var menu = ((GameObject)Resources.Load("Field/Menu/EatCutIn")).GetComponent<UI.FieldEatCutInMenu>();
+            typeof(UI.FieldEatCutInMenu).GetField("m_shotField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(menu, null);
+            game.ToField();
+            game.Do("wait 8");
+            Assert.Contains("FieldMainMenu(Clone)", game.Show());
         }
 
         [Fact]
@@ -250,6 +259,12 @@ namespace Hamugora.Tests
             game.Do("tap Frame", "wait 1.5");
             Assert.Equal("せんびき", CharacterFontTable.Instance.Text);
             Assert.Contains("FieldMainMenu(Clone)", game.Show());
+
+            // a save event is flagged by its ID, which need not follow on from the others
+            EventTable.Instance.LoadSaveEventAssetFile(Fresh.Text("32,E003,HamsterCount:1000,\n"));
+            Assert.Equal(32, EventTable.Instance.FindCompleteEvent().ID);
+            EventTable.Instance.ShowedEvent(32, EventTable.EEventType.Save);
+            Assert.Null(EventTable.Instance.FindCompleteEvent());
         }
 
         [Fact]

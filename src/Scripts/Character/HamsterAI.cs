@@ -173,7 +173,7 @@ namespace Character
         {
             get
             {
-                return (0 < this.transform.localScale.x) ? EDir.Right : EDir.Left;
+                return (0 < this.transform.localScale.x) ? EDir.Left : EDir.Right;
             }
             set
             {
@@ -199,8 +199,8 @@ namespace Character
         {
             get
             {
-                return (m_sprite.gameObject.GetComponent<UISpriteAnimation>() ??
-                        m_sprite.gameObject.AddComponent<UISpriteAnimation>());
+                UISpriteAnimation animation = m_sprite.gameObject.GetComponent<UISpriteAnimation>();
+                return (animation != null) ? animation : m_sprite.gameObject.AddComponent<UISpriteAnimation>();
             }
         }
 
@@ -209,8 +209,8 @@ namespace Character
         {
             get
             {
-                return (m_sprite.gameObject.GetComponent<UISpriteAnimationDetail>() ??
-                        m_sprite.gameObject.AddComponent<UISpriteAnimationDetail>());
+                UISpriteAnimationDetail animation = m_sprite.gameObject.GetComponent<UISpriteAnimationDetail>();
+                return (animation != null) ? animation : m_sprite.gameObject.AddComponent<UISpriteAnimationDetail>();
             }
         }
 
@@ -983,7 +983,7 @@ namespace Character
             }
 
             // アニメーションが存在しない場合は開始しない
-            if (m_idleInfo.AnimationList.Count <= 0) return;
+            if (m_idleInfo.AnimationList.Count <= 0) { m_timer.Set(m_idleInfo.WaitTime); return; }
 
             // アニメーションを決定
             int animationIndex = Random.Range(0, m_idleInfo.AnimationList.Count);

@@ -328,6 +328,7 @@ namespace Gameplay {
             if (i_mandragoraIDs.Length <= 0) {
                 return;
             }
+            m_fallMandragoraList.ForEach(info => Destroy(info.MandragoraObj));
             m_fallMandragoraList.Clear();
 
 

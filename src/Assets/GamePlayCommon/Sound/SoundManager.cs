@@ -211,11 +211,11 @@ namespace Sound
 
 		public void StopSE(ESEType i_type)
 		{
-			AudioClip clip = FindSEResource(i_type);
+			List<SEInformation> list = m_seList.FindAll((SEInformation info) => { return info.Type == i_type; } );
 
             foreach (AudioSource audio in m_seAudioList)
             {
-                if (audio.clip != null && audio.clip == clip )
+                if (audio.clip != null && list.Exists((SEInformation info) => { return audio.clip == Singleton<ResourceCache>.Instance.LoadResource(m_seRootPath + info.Path); }) )
                 {
                     audio.clip = null;
                     audio.Stop();

@@ -16,6 +16,8 @@ namespace Gameplay.Effect
 
 		private List<ParticleSystem> m_particleList = new List<ParticleSystem>();
 
+		private bool m_finished = false;
+
 		public float CameraDepth
 		{
 			get
@@ -38,8 +40,9 @@ namespace Gameplay.Effect
 
 		private void Update()
 		{
-			if( IsEnd() )
+			if( !m_finished && IsEnd() )
 			{
+				m_finished = true;
 				m_onFinished( gameObject );
 				if( m_deleteIfFinished )
                 	Destroy( gameObject );
@@ -48,6 +51,7 @@ namespace Gameplay.Effect
 
         public void Play()
         {
+            m_finished = false;
             m_particleList.ForEach( obj => obj.Play() );
         }
 

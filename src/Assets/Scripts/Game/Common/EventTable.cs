@@ -178,7 +178,12 @@ namespace GameSystem
 
 		private int GetSaveEventFlagListSize()
 		{
-			return (m_saveEventTable.Count / FLAG_SIZE) + 1;
+			int maxID = 0;
+			foreach (int id in m_saveEventTable.Keys)
+			{
+				maxID = Math.Max(maxID, id);
+			}
+			return (maxID / FLAG_SIZE) + 1;
 		}
 
 		private void GetSaveEventFlagIndex(out int o_listIndex, out int o_flags, int i_id)

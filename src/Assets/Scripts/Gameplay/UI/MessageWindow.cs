@@ -369,7 +369,7 @@ namespace UI
             if (m_messageIndex == 0) { return; }
 
             // 終わったメッセージ情報を処理
-            if (m_messageList[m_messageIndex].OnChange != null) {
+            if (m_messageIndex < m_messageList.Count && m_messageList[m_messageIndex].OnChange != null) {
                 m_messageList[m_messageIndex].OnChange();
             }
 

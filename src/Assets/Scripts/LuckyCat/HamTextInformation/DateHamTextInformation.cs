@@ -74,7 +74,7 @@ namespace GameSystem
             //フォーマットを分割
             string[] strArray = i_format.Split('|');
 
-            if (strArray.Length < Enum.GetValues(typeof(EFormat)).Length)
+            if (strArray.Length < (int)EFormat.OddsBit + Enum.GetValues(typeof(System.DayOfWeek)).Length * Enum.GetValues(typeof(TextTable.ETimeZone)).Length)
             {
                 return;
             }

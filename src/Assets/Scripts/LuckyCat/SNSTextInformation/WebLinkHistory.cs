@@ -23,7 +23,7 @@ namespace GameSystem
             VallaraDebug.Assert(!string.IsNullOrEmpty(i_info.Url), "Invalid url i_info!");
 
             m_siteHistory.Enqueue(i_siteURL);
-            if (m_siteHistory.Count >= SITE_HISTORY_MAX)
+            if (m_siteHistory.Count > SITE_HISTORY_MAX)
             {
                 m_siteHistory.Dequeue();
             }
@@ -35,7 +35,7 @@ namespace GameSystem
 
             string url = i_info.Url;
             m_contentHistory[i_siteURL].Enqueue(url);
-            if (m_contentHistory[i_siteURL].Count >= CONTENT_HISTORY_MAX)
+            if (m_contentHistory[i_siteURL].Count > CONTENT_HISTORY_MAX)
             {
                 m_contentHistory[i_siteURL].Dequeue();
             }

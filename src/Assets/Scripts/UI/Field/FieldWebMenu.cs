@@ -68,9 +68,9 @@ namespace UI
                 if (m_loadingRSSTimer.IsOver())
                 {
                     VallaraDebug.WarningLog("Time over for load rss!");
-                    m_loadingRSSTimer.Reset();
                     ShowWarningMessage(StaffMessageCutIn.EMessage.ConnectionError);
                     StopLoadRSS();
+                    m_loadingRSSTimer.Reset();
                 }
             }
         }

@@ -369,7 +369,7 @@ namespace GameSystem
 
 				if (dirty)
 				{
-					if (touchinfo.m_pointInfo[index].m_id > -1)
+					if (phase == TouchPhase.Began)
 					{
 						touchinfo.m_pointInfo[index].m_startPosition = mousePosition;
 					}

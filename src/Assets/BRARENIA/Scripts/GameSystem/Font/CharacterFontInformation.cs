@@ -41,7 +41,7 @@ namespace GameSystem
 		public int CurrentDotIndex
 		{
 			get { return m_currentPositionIndex % m_positionIndexes.Count; }
-			set { m_currentPositionIndex = value; }
+			set { m_currentPositionIndex += value - CurrentDotIndex; }
 		}
 
 		public void ResetPosition()
@@ -64,7 +64,7 @@ namespace GameSystem
 		{
 			Vallara.VallaraDebug.Assert(i_index < m_dotFontInfo.Positions.Length, "Invalid Index! idx="+i_index);
 
-			Vector2 pos = m_dotFontInfo.Positions[i_index];
+			Vector2 pos = m_dotFontInfo.Positions[m_positionIndexes[i_index]];
 			pos.x *= m_fontScale;
 			pos.y *= m_fontScale;
 

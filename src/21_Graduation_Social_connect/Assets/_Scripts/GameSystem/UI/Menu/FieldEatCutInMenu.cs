@@ -509,7 +509,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 	private void State_Shot()
 	{
 		// ハムカウントアップ更新.
-		if (m_countUpFlag && m_currentHistoryIndex > 0) {
+		if ((m_countUpFlag || m_shotingCount <= 0) && m_currentHistoryIndex > 0) {
 			// ハムカウントアップ時間更新.
 			m_countUpTimer.Update ();
 

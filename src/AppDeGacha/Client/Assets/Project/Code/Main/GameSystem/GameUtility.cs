@@ -292,11 +292,11 @@ namespace GameSystem
 
 				if (Mathf.Abs(lhsPos.y-rhsPos.y) < 0.01f)
 				{
-					return (int)(lhsPos.x-rhsPos.x);
+					return lhsPos.x.CompareTo(rhsPos.x);
 				}
 				else
 				{
-					return (int)(rhsPos.y-lhsPos.y);
+					return rhsPos.y.CompareTo(lhsPos.y);
 				}
 			});
 		}
