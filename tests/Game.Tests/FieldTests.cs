@@ -216,7 +216,7 @@ namespace Hamugora.Tests
             var game = GameRun.AfterTutorial(100, () => PlayerPrefs.SetInt("CropStorage_001", 2));
             game.Do("wait 2", "tap Start(Clone)", "wait 1.5");
             ulong reserve = CropStorage.Instance.ComputeReserveAddCount();
-            Assert.InRange(reserve, 200UL, 399UL);
+            Assert.InRange(reserve, 200UL, 400UL);
             game.Do("tap Agree", "wait 2");
             Assert.Contains("FieldEatCutInMenu(Clone)", game.Show());
             Assert.Contains("History_001", game.Show());

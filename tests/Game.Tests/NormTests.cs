@@ -114,6 +114,14 @@ namespace Hamugora.Tests
             game = game.Relaunch();
             game.Do("wait 3");
             Assert.True(RewardTable.Instance.IsUnlockedReward(1));
+
+            // two rewards only: one box holds both, and paging stays on it
+            game = WithPoints();
+            game.ToField();
+            RewardTable.Instance.LoadAssetFile(Fresh.Text(string.Join("\n", ((TextAsset)Resources.Load("ExternalData/RewardTable")).text.Split('\n').Take(2))));
+            log = game.Do("tap Norm", "wait 1.5", "tap RewardTab", "wait 0.5", "tap NextPage", "wait 0.5");
+            Assert.DoesNotContain("Exception", log);
+            Assert.Contains("RewardBox_00", game.Show());
         }
     }
 }

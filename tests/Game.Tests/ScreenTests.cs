@@ -44,6 +44,15 @@ namespace Hamugora.Tests
             Assert.Equal("2", game.Find<UILabel>("Page/Current").text);
             Assert.Contains("<mandra005_run_00 black>", game.Show());
             Assert.DoesNotContain("<mandra001_run_00>", game.Show());
+
+            // two kinds only: one page holds both, and paging stays on it
+            game = GameRun.AfterTutorial(300);
+            game.ToField();
+            var table = (System.Collections.Generic.List<Mandragora.MandragoraInformation>)typeof(Mandragora.MandragoraTable)
+                .GetField("m_table", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Mandragora.MandragoraTable.Instance);
+            table.RemoveAll(info => info.ID > 2);
+            Assert.DoesNotContain("Exception", game.Do("tap Farm", "wait 2", "tap PictureBook", "wait 2", "tap Next", "wait 0.5"));
+            Assert.Equal("1", game.Find<UILabel>("Page/Max").text);
         }
 
         [Fact]

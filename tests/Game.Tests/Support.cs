@@ -1,6 +1,7 @@
 // Test helpers: a fresh start of the game's static state, and a game run through the Player's session.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -64,6 +65,24 @@ namespace Hamugora.Tests
             Host.Reset();
             // the same dice each run, so a test that passes once passes always
             UnityEngine.Random.Seed(20261210);
+        }
+
+        /// <summary>Runs the action as on a device that writes decimals with a comma.</summary>
+        public static void CommaDecimals(Action i_action)
+        {
+            CultureInfo previous = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                i_action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previous;
+            }
         }
 
         /// <summary>A text table as Resources.Load gives it.</summary>

@@ -150,7 +150,7 @@ namespace Mandragora
                 }
 
 
-                ConditionList = new List<string>(i_format[(int)EFormat.Condition].Split('/'));
+                ConditionList = new List<string>(i_format[(int)EFormat.Condition].Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
                 ConditionSPList = new List<string>(i_format[(int)EFormat.ConditionSP].Split('/'));
 
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Mandragora
 {
@@ -61,13 +62,13 @@ namespace Mandragora
                 int tableSize = int.Parse(formats[(int)EFormat.TableSize]);
                 int levelSize = int.Parse(formats[(int)EFormat.LevelSize]);
                 int x = (int)EFormat.LevelSize + 1;
-                for (int i = x, size = x + levelSize * tableSize; i < size; ++i) {
-                    float odd = float.Parse(formats[i]);
+                for (int i = x, size = x + (levelSize + 1) * tableSize; i < size; ++i) {
+                    float odd = float.Parse(formats[i], CultureInfo.InvariantCulture);
                     LevelOddsTable levelOddsTable = new LevelOddsTable(odd);
 
                     int offset = i + 1;
                     for (int l = offset, e = offset + levelSize; l < e; l++) {
-                        float levelOdd = float.Parse(formats[l]);
+                        float levelOdd = float.Parse(formats[l], CultureInfo.InvariantCulture);
                         levelOddsTable.LevelOddsList.Add(levelOdd);
 
                         i = l;

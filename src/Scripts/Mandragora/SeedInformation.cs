@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Mandragora
 {
@@ -62,9 +63,9 @@ namespace Mandragora
             m_levelTable.Clear();
             for (int i = 0; i < levelSize; i++) {
                 string sprite = splitStrs[(int)EFormat.Sprite][i];
-                float blossomTime = float.Parse(splitStrs[(int)EFormat.BlossomTime][i]);
-                float blossomTimeRange = float.Parse(splitStrs[(int)EFormat.BlossomTimeRange][i]);
-                float chargeTime = float.Parse(splitStrs[(int)EFormat.ChargeTime][i]);
+                float blossomTime = float.Parse(splitStrs[(int)EFormat.BlossomTime][i], CultureInfo.InvariantCulture);
+                float blossomTimeRange = float.Parse(splitStrs[(int)EFormat.BlossomTimeRange][i], CultureInfo.InvariantCulture);
+                float chargeTime = float.Parse(splitStrs[(int)EFormat.ChargeTime][i], CultureInfo.InvariantCulture);
                 int animSpeed = int.Parse(splitStrs[(int)EFormat.AnimationSpeed][i]);
 
 

@@ -408,6 +408,10 @@ namespace Character
       if(m_fsmState.IsCurrent(State_Grow)
         || m_fsmState.IsCurrent(State_Charge))
         {
+          if(MandragoraID <= 0)
+          {
+            MandragoraID = Singleton<Mandragora.MandragoraTable>.Instance.FindIDInRandom(m_seedType, m_seedLevel);
+          }
           m_fsmState.ChangeState(State_Idle);
         }
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using GameSystem;
 using Vallara;
 
@@ -50,7 +51,7 @@ namespace UI
       for(int i = 0, iMax = strList.Length; i < iMax; ++i)
       {
         // 行を列に分割
-        string line = strList[i];
+        string line = strList[i].TrimEnd('\r');
         string[] column = line.Split('|');
         if(column.Length < System.Enum.GetValues(typeof(EFormat)).Length)
         {
@@ -59,7 +60,7 @@ namespace UI
 
         string name = column[(int)EFormat.Name];
         string desc = column[(int)EFormat.Description];
-        float height = float.Parse(column[(int)EFormat.Height]);
+        float height = float.Parse(column[(int)EFormat.Height], CultureInfo.InvariantCulture);
         bool isSpace = column[(int)EFormat.FeedOption] != string.Empty;
 
         // フォーマットが異なるので合わせる

@@ -401,12 +401,12 @@ namespace UI
             }
           
             //カードBoxの生成
-            for( int boxIndex =0,boxNum =(m_rewardCardList.Count/REWARD_SELECT_SIZE); boxIndex <boxNum; ++boxIndex ){
+            for( int boxIndex =0,boxNum =((m_rewardCardList.Count +REWARD_SELECT_SIZE -1)/REWARD_SELECT_SIZE); boxIndex <boxNum; ++boxIndex ){
                 FieldUIRewardCardBox box =Instantiate( m_rewardCardBoxPrefab ) as FieldUIRewardCardBox;
                 VallaraDebug.NullAssert( box, "Invalid m_rewardCardBoxPrefab!" );
                 box.name ="RewardBox_" + boxIndex.ToString("D2");
                 
-                for( int flame =0; flame <REWARD_SELECT_SIZE; ++flame ){
+                for( int flame =0; flame <REWARD_SELECT_SIZE && boxIndex *REWARD_SELECT_SIZE +flame <m_rewardCardList.Count; ++flame ){
                     int cardIndex =boxIndex *REWARD_SELECT_SIZE +flame;
                     box.AddCard( m_rewardCardList[cardIndex].gameObject );
                 }

@@ -77,13 +77,13 @@ namespace Gameplay.PictureBook
             }
 
             // カード用の箱を作成する.
-            for (int i = 0, count = m_cardList.Count / CARD_BOX_SIZE; i < count; ++i)
+            for (int i = 0, count = (m_cardList.Count + CARD_BOX_SIZE - 1) / CARD_BOX_SIZE; i < count; ++i)
             {
                 PictureBookMandragoraCardBox cardBox = Object.Instantiate(m_cardBoxPrefab) as PictureBookMandragoraCardBox;
                 VallaraDebug.NullAssert(cardBox, "Invalid m_cardBoxPrefab!");
                 
                 // 箱にカードをセットする.
-                for (int j = 0; j < CARD_BOX_SIZE; ++j)
+                for (int j = 0; j < CARD_BOX_SIZE && (i * CARD_BOX_SIZE) + j < m_cardList.Count; ++j)
                 {
                     int k = (i * CARD_BOX_SIZE) + j;
                     cardBox.AddCard(m_cardList[k].gameObject);

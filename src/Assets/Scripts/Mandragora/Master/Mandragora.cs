@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using Vallara;
 using GameSystem;
 
@@ -190,11 +191,11 @@ namespace Mandragora
 				ulong ans = m_addCountMax;
 				if( m_addCountMin < m_addCountMax
 						&& m_addCountMin <= int.MaxValue
-						&& m_addCountMax <= int.MaxValue )
+						&& m_addCountMax < int.MaxValue )
 				{	// 乱数を使用する場合,Unityの乱数上int.maxまでしか使えない.
 					ans = (ulong)Random.Range(
 								(int)m_addCountMin,
-								(int)m_addCountMax);
+								(int)m_addCountMax + 1);
 				}
 				if( GameFixedValue.HighSpeedMode )
 				{
@@ -368,14 +369,14 @@ namespace Mandragora
 		    	HeavySeed			|= (i_formatData[(int)EFormat.HeavySeed_Lv3].Length > 0) ? 4 : 0;
 		    	HeavySeed			|= (i_formatData[(int)EFormat.HeavySeed_Lv4].Length > 0) ? 8 : 0;
 
-			IdleAnimeSpeed = float.Parse(i_formatData[(int)EFormat.IdleAnimeSpeed]);
-			IdleAnimeScale = float.Parse(i_formatData[(int)EFormat.IdleAnimeScale]);
+			IdleAnimeSpeed = float.Parse(i_formatData[(int)EFormat.IdleAnimeSpeed], CultureInfo.InvariantCulture);
+			IdleAnimeScale = float.Parse(i_formatData[(int)EFormat.IdleAnimeScale], CultureInfo.InvariantCulture);
 			EnableUnitEffect = ( i_formatData[(int)EFormat.EnableUniteEffect] != string.Empty ) ? true : false;
 			m_uniteHintAtlasName = i_formatData[(int)EFormat.UniteHintAtlas];
 			m_uniteHintFile = i_formatData[(int)EFormat.UniteHintFile];
 			m_uniteHintDirtyAtlasName = i_formatData[(int)EFormat.UniteHintDirtyAtlas];
 			m_uniteHintDirtyFile = i_formatData[(int)EFormat.UniteHintDirtyFile];
-			SEPitch = float.Parse(i_formatData[(int)EFormat.SEPitch]);
+			SEPitch = float.Parse(i_formatData[(int)EFormat.SEPitch], CultureInfo.InvariantCulture);
 			Generation = int.Parse(i_formatData[(int)EFormat.Generation]);
 			UnlockGeneration = ( i_formatData[(int)EFormat.UnlockGeneration].Length>0 ) ? 
 				int.Parse(i_formatData[(int)EFormat.UnlockGeneration]) : 0;
@@ -390,7 +391,7 @@ namespace Mandragora
 				for( int timeIndex=0; timeIndex<timeZone; ++timeIndex )
 				{
 					int t = (int)EFormat.Sun_Mon + timeIndex + dayIndex*timeZone;
-					m_oddsList[dayIndex, timeIndex] = float.Parse(i_formatData[t]);
+					m_oddsList[dayIndex, timeIndex] = float.Parse(i_formatData[t], CultureInfo.InvariantCulture);
 				}
 			}
 
