@@ -220,6 +220,10 @@ namespace Hamugora.Tests
             var power = new UFOMinigameLevelData();
             power.Format(2, "10,5,* 3,12,30,1,2,100,200,3,1,1,0.1,1.0,".Split(','));
             Assert.Equal(new[] { 20, 60, 180 }, new[] { 0, 1, 2 }.Select(power.GetIncreaseCount));
+
+            // a device that writes decimals with a comma reads the table the same
+            Fresh.CommaDecimals(() => plus.Format(2, "10,5,+ 1,12,30,1,2,100,200,3,1,1,0.1,1.0,".Split(',')));
+            Assert.Equal(0.1f, plus.SeedOdds);
         }
     }
 }

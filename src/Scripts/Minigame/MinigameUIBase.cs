@@ -133,7 +133,10 @@ namespace Gameplay.Minigame
                 return;
             }
 
-            EnableCollision();
+            if (!m_existReadyAnimation)
+            {
+                EnableCollision();
+            }
             CancelAbort();
         }
 

@@ -148,6 +148,9 @@ namespace Gameplay.Minigame.Space {
             this.Position = this.Position + ( Direction * DeltaSpeed );
 
             // Sin波用の制御.
+            if( m_swingCycleTime <= 0f ) {
+                return;
+            }
             m_sinRot += PI2 * Time.deltaTime / m_swingCycleTime;
             if( m_sinRot > PI2 ) {
                 m_sinRot -= PI2;

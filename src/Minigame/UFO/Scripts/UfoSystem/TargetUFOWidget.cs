@@ -161,6 +161,7 @@ namespace Gameplay.Minigame.UFO
             // SE
             SoundManger.Instance.PlayOnceSE(ESEType.UFO_Alarm);
 
+            m_switchTween.ResetToBeginning();
             m_switchTween.PlayForward();
             m_timer.Set(m_switchTime);
         }

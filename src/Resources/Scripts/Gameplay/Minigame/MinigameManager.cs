@@ -68,6 +68,7 @@ namespace Gameplay.Minigame
 			{
 				// テスト時は管理を切り替え
 				Singleton<MinigameStorage>.Instance.CurrentMinigameType = m_testType;
+				CreateManager(m_testType);
 				return;
 			}
 

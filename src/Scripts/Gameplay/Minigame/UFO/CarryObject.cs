@@ -234,6 +234,12 @@ namespace Gameplay.Minigame.UFO
         public void RestartMove()
         {
             m_pause = false;
+            if (m_fsmState.IsCurrentOrNext(State_Throw))
+            {
+                // 投げている途中ならそのまま再開
+                GetComponent<TweenPosition>().enabled = true;
+                return;
+            }
             var def = NextWaypoint.PointPosition - Position;
             var time = Speed > 0 ? def.magnitude / Speed : 0;
             StartMove(time, NextWaypoint.PointPosition, false);

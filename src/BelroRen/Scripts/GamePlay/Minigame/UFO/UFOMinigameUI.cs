@@ -49,7 +49,7 @@ public class UFOMinigameUI : MinigameUIBase
 		get
 		{
 			VallaraDebug.NullAssert(m_timeLabel, "Not set m_timeLabel!");
-			return int.Parse(m_timeLabel.text);
+			return float.Parse(m_timeLabel.text);
 		}
 		set
 		{

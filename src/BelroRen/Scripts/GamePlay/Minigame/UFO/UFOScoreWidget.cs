@@ -50,7 +50,7 @@ namespace Gameplay.Minigame.UFO
 				VallaraDebug.NullAssert(m_currentLabel, "Not set m_currentLabel!");
 				m_currentLabel.text = value.ToString();
 
-				ScorePercent = (float)value / (float)MaxCount;
+				ScorePercent = (MaxCount > 0) ? ((float)value / (float)MaxCount) : 1.0f;
 			}
 		}
 

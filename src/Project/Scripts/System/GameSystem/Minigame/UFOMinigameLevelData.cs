@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace GameSystem.Minigame
 {
@@ -168,22 +169,22 @@ namespace GameSystem.Minigame
 				}
 				case EFormat.SetTimeMin:
 				{
-					SetTimeMin = float.Parse( i_valStr );
+					SetTimeMin = float.Parse( i_valStr, CultureInfo.InvariantCulture );
 					break;
 				}
 				case EFormat.SetTimeMax:
 				{
-					SetTimeMax = float.Parse( i_valStr );
+					SetTimeMax = float.Parse( i_valStr, CultureInfo.InvariantCulture );
 					break;
 				}
 				case EFormat.MoveMin:
 				{
-					MoveMin = float.Parse( i_valStr );
+					MoveMin = float.Parse( i_valStr, CultureInfo.InvariantCulture );
 					break;
 				}
 				case EFormat.MoveMax:
 				{
-					MoveMax = float.Parse( i_valStr );
+					MoveMax = float.Parse( i_valStr, CultureInfo.InvariantCulture );
 					break;
 				}
 				case EFormat.HamTypeCount:
@@ -203,12 +204,12 @@ namespace GameSystem.Minigame
 				}
 				case EFormat.SeedOdds:
 				{
-					SeedOdds = float.Parse( i_valStr );
+					SeedOdds = float.Parse( i_valStr, CultureInfo.InvariantCulture );
 					break;
 				}
                 case EFormat.BGMPitch:
                     {
-                        BGMPitch = float.Parse( i_valStr );
+                        BGMPitch = float.Parse( i_valStr, CultureInfo.InvariantCulture );
                         break;
                     }
                 case EFormat.Special:
@@ -250,27 +251,27 @@ namespace GameSystem.Minigame
                 {
                     case EUFOSpecialDataType.BombItem:
                     {
-                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ] ) ) );
+                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ], CultureInfo.InvariantCulture ) ) );
                         break;
                     }
                     case EUFOSpecialDataType.LineSeed:
                     {
-                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ] ) ) );
+                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ], CultureInfo.InvariantCulture ) ) );
                         break;
                     }
                     case EUFOSpecialDataType.WalkMandragora:
                     {
-                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ] ) ) );
+                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ], CultureInfo.InvariantCulture ) ) );
                         break;
                     }
                     case EUFOSpecialDataType.SwitchTarget:
                     {
-                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ] ) ) );
+                        m_paramList.Add( new UFOMinigameSpecialParam< float >( type, float.Parse( values[ 1 ], CultureInfo.InvariantCulture ) ) );
                         break;
                     }
                     case EUFOSpecialDataType.SwitchRoute:
                     {
-                        m_paramList.Add( new UFOMinigameSpecialParam<float>( type, float.Parse( values[ 1 ] ) ) );
+                        m_paramList.Add( new UFOMinigameSpecialParam<float>( type, float.Parse( values[ 1 ], CultureInfo.InvariantCulture ) ) );
                         break;
                     }
                     default:

@@ -50,7 +50,7 @@ namespace Gameplay.Window
             get
             {
                 var index = (int)m_minigameType;
-                VallaraDebug.NullAssert(index < m_pageInfoList.Length, "Not set list! value = " + m_minigameType);
+                VallaraDebug.Assert(index < m_pageInfoList.Length, "Not set list! value = " + m_minigameType);
                 return m_pageInfoList[index].m_list;
             }
         }
@@ -70,7 +70,7 @@ namespace Gameplay.Window
                 m_minigameType = value;
 				m_currentPage = 0;
                 var pageInfoList = CurrentPageInfoList;
-                VallaraDebug.NullAssert(pageInfoList.Count > 0, "Not set pageList! type = " + value);
+                VallaraDebug.Assert(pageInfoList.Count > 0, "Not set pageList! type = " + value);
                 var page = pageInfoList[m_currentPage];
                 SetSprite(page);
                 ApplyScrollButton();
