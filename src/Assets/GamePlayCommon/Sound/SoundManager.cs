@@ -211,11 +211,12 @@ namespace Sound
 
 		public void StopSE(ESEType i_type)
 		{
-			List<SEInformation> list = m_seList.FindAll((SEInformation info) => { return info.Type == i_type; } );
+			List<Object> clips = m_seList.FindAll((SEInformation info) => { return info.Type == i_type; } )
+				.ConvertAll((SEInformation info) => { return Singleton<ResourceCache>.Instance.LoadResource(m_seRootPath + info.Path); });
 
             foreach (AudioSource audio in m_seAudioList)
             {
-                if (audio.clip != null && list.Exists((SEInformation info) => { return audio.clip == Singleton<ResourceCache>.Instance.LoadResource(m_seRootPath + info.Path); }) )
+                if (audio.clip != null && clips.Exists((Object clip) => { return audio.clip == clip; }) )
                 {
                     audio.clip = null;
                     audio.Stop();

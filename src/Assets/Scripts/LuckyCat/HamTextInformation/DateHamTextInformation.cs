@@ -73,8 +73,10 @@ namespace GameSystem
         {
             //フォーマットを分割
             string[] strArray = i_format.Split('|');
+            int weekSum = Enum.GetValues(typeof(System.DayOfWeek)).Length;
+            int timeSum = Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
 
-            if (strArray.Length < (int)EFormat.OddsBit + Enum.GetValues(typeof(System.DayOfWeek)).Length * Enum.GetValues(typeof(TextTable.ETimeZone)).Length)
+            if (strArray.Length < (int)EFormat.OddsBit + weekSum * timeSum)
             {
                 return;
             }
@@ -83,8 +85,6 @@ namespace GameSystem
             DataTextInfo textInfo = new DataTextInfo();
 
             textInfo.Text = strArray[(int)EFormat.Text];
-            int weekSum = Enum.GetValues(typeof(System.DayOfWeek)).Length;
-            int timeSum = Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
             for (int i = 0; i < weekSum;i++ )
             {
                 for (int j = 0; j < timeSum;j++ ){
