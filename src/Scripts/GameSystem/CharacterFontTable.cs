@@ -105,7 +105,7 @@ namespace GameSystem
 			{
 				nowRate += fontInfo.CompletionRate();
 			}
-			return nowRate > 0.0f ? nowRate / (1.0f * total) : 0.0f;
+			return nowRate > 0.0f ? nowRate / total : 0.0f;
 		}
 
 		public HamFontInformation IsHitFont(Vector2 i_pos)

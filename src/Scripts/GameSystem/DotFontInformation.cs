@@ -44,7 +44,7 @@ namespace GameSystem
 				return ;
 			}
 
-			float center = (float)(max + min) / 2.0f;
+			float center = (max + min) / 2.0f;
 			float addValue = -center;
 			for(int i=0,num=Positions.Length ; i < num ; i++)
 			{

@@ -22,10 +22,10 @@ namespace GameSystem
 			Vallara.VallaraDebug.NullAssert(i_asset, "Not set i_asset!");
 			Vallara.BytesDataConverter byteConverter = new Vallara.BytesDataConverter(i_asset.bytes);
 
-			byte compressionFlag = byteConverter.Getbyte();
-			int fontSize = byteConverter.GetInt();
+			byte compressionFlag = byteConverter.GetByte();
+			int fontCount = byteConverter.GetInt();
 
-			for(int i=0 ; i < fontSize ; i++)
+			for(int i=0 ; i < fontCount ; i++)
 			{
 				int unicodeID = byteConverter.GetInt();
 				int width = byteConverter.GetInt();
@@ -55,7 +55,7 @@ namespace GameSystem
 					{
 						for(int x=0 ; x < width ; x++)
 						{
-							dotDataList[x, y] = byteConverter.Getbyte();
+							dotDataList[x, y] = byteConverter.GetByte();
 						}
 					}
 				}

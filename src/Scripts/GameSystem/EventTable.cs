@@ -129,10 +129,10 @@ namespace GameSystem
 			}
 			else if (i_type == EEventType.Save)
 			{
-				int flaglIineIndex;
+				int flagLineIndex;
 				int flags;
-				GetSaveEventFlagIndex(out flaglIineIndex, out flags, i_id);
-				SaveSystem.SaveVariable.Instance.AddSaveEventFlags(flaglIineIndex, flags);
+				GetSaveEventFlagIndex(out flagLineIndex, out flags, i_id);
+				SaveSystem.SaveVariable.Instance.AddSaveEventFlags(flagLineIndex, flags);
 			}
 		}
 
@@ -145,12 +145,12 @@ namespace GameSystem
 			}
 			else if (i_type == EEventType.Save)
 			{
-				int flaglIineIndex;
+				int flagLineIndex;
 				int flags;
-				GetSaveEventFlagIndex(out flaglIineIndex, out flags, i_id);
+				GetSaveEventFlagIndex(out flagLineIndex, out flags, i_id);
 				int[] eventFlagList = SaveSystem.SaveVariable.Instance.SaveEventFlagsList;
-				VallaraDebug.Assert(flaglIineIndex < eventFlagList.Length, "Invalid flaglIineIndex! index=" + flaglIineIndex);
-				return (eventFlagList[flaglIineIndex] & flags) != 0;
+				VallaraDebug.Assert(flagLineIndex < eventFlagList.Length, "Invalid flagLineIndex! index=" + flagLineIndex);
+				return (eventFlagList[flagLineIndex] & flags) != 0;
 			}
 			return false;
 		}

@@ -143,24 +143,24 @@ namespace GameSystem
 		/// </summary>
 		private void UpdateAcceleration()
 		{
-			var m_acceleration = Vector3.forward;
+			var acceleration = Vector3.forward;
 
 			// スマートフォンの加速度センサーから振動量を取得
 			if (true == IsSmartphonePlatform)
 			{
-				m_acceleration = Input.acceleration;
+				acceleration = Input.acceleration;
 			}
 			else
 			{
 				// エディター上でシェイクを調べられるように、中クリックの移動量で測る
 				if (true == Input.GetMouseButton( 2 ))
 				{
-					m_acceleration = GameInput.TouchPoints[ 2 ].m_deltaPosition / 10;
+					acceleration = GameInput.TouchPoints[ 2 ].m_deltaPosition / 10;
 				}
 			}
 
 			// 現在の振動量を単位ベクトルの長さと比較して、絶対値を取る
-			m_currentShakePower = Mathf.Abs( m_acceleration.sqrMagnitude - 1.0f );
+			m_currentShakePower = Mathf.Abs( acceleration.sqrMagnitude - 1.0f );
 		}
 
 		/// <summary>

@@ -195,7 +195,7 @@ namespace GameSystem
 		/// <typeparam name="TComponent"></typeparam>
 		/// <param name="i_obj">検索対象GameObject</param>
 		/// <returns>見つかったComponent</returns>
-		public static TComponent AddComponentItNotFound< TComponent >(GameObject i_obj)
+		public static TComponent AddComponentIfNotFound< TComponent >(GameObject i_obj)
 			where TComponent : Component
 		{
 			if (null == i_obj)
@@ -329,9 +329,7 @@ namespace GameSystem
 
 			ulong bottom = (ulong)i_bottom & 0xffffffff;
 
-			var result = upper | bottom;
-
-			return result;
+			return upper | bottom;
 		}
 
 		/// <summary>
@@ -387,8 +385,7 @@ namespace GameSystem
 			{
 				return 1;
 			}
-			var array = Enum.GetValues(typeof(TEnum));
-			return array.Length;
+			return Enum.GetValues(type).Length;
 		}
 
 		/// <summary>
@@ -410,18 +407,16 @@ namespace GameSystem
 			float squareTimePer = i_timePer*i_timePer;
 			float cubeTimePer   = i_timePer*i_timePer*i_timePer;
 
-			var laba = Vector2.zero;
-
 			// a = (2)startpos＋(1)startvec−（2)endpos+(1)endvec
-			laba = (2.0f * i_posStart + i_vecStart - 2.0f * i_posEnd + i_vecEnd) * cubeTimePer;
+			var pos = (2.0f * i_posStart + i_vecStart - 2.0f * i_posEnd + i_vecEnd) * cubeTimePer;
 
 			// b = -(3)startpos-(2)startvec＋(3)endpos-(1)endvec
-			laba += (-3.0f * i_posStart - 2.0f * i_vecStart + 3.0f * i_posEnd - i_vecEnd) * squareTimePer;
+			pos += (-3.0f * i_posStart - 2.0f * i_vecStart + 3.0f * i_posEnd - i_vecEnd) * squareTimePer;
 
 
-			laba += i_vecStart*i_timePer + i_posStart;
+			pos += i_vecStart*i_timePer + i_posStart;
 
-			o_pos = laba;
+			o_pos = pos;
 		}
 
 
@@ -450,9 +445,7 @@ namespace GameSystem
 		/// <returns></returns>
 		public static Vector3 ReflectionVector(Vector3 i_vector, Vector3 i_normal)
 		{
-			var result = i_vector - 2 * Vector3.Dot(i_vector, i_normal) * i_normal;
-			
-			return result;
+			return i_vector - 2 * Vector3.Dot(i_vector, i_normal) * i_normal;
 		}
 
 		/// <summary>

@@ -84,9 +84,9 @@ namespace GameSystem
 		private static Dictionary<KeyCode, GameKey> s_keyMap = new Dictionary<KeyCode, GameKey>()
 		{
 			{KeyCode.UpArrow, GameKey.UP},
-			{KeyCode.DownArrow, GameKey.TOUCH_1},
-			{KeyCode.LeftArrow, GameKey.TOUCH_2},
-			{KeyCode.RightArrow, GameKey.TOUCH_3},
+			{KeyCode.DownArrow, GameKey.DOWN},
+			{KeyCode.LeftArrow, GameKey.LEFT},
+			{KeyCode.RightArrow, GameKey.RIGHT},
 			{KeyCode.Keypad0, GameKey.NO_0},
 			{KeyCode.Keypad1, GameKey.NO_1},
 			{KeyCode.Keypad2, GameKey.NO_2},
@@ -147,7 +147,7 @@ namespace GameSystem
 		{
 			get { return s_TouchInfoDirect.m_pointCount; }
 		}
-		public static GameTouchPointInfo[]	ToucDirecthPoints
+		public static GameTouchPointInfo[]	TouchDirectPoints
 		{
 			get { return s_TouchInfoDirect.m_pointInfo; }
 		}
@@ -376,7 +376,7 @@ namespace GameSystem
 					touchinfo.m_pointInfo[index].m_position      = mousePosition;
 					touchinfo.m_pointInfo[index].m_deltaPosition =
 						mousePosition - touchinfo.m_pointInfo[index].m_prevPosition;
-				    touchinfo.m_pointInfo[index].m_deltaPositionNative = mousePosition - touchinfo.m_pointInfo[(int)index].m_prevPosition;
+				    touchinfo.m_pointInfo[index].m_deltaPositionNative = mousePosition - touchinfo.m_pointInfo[index].m_prevPosition;
 					touchinfo.m_pointInfo[index].m_calcDeltaPosition =
 						touchinfo.m_pointInfo[index].m_deltaPosition;
 					touchinfo.m_pointInfo[index].m_phase         = phase;

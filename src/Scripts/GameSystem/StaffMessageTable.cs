@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace GameSystem
 {
 	/// <summary>
-	/// Tutorial message Vallara.Singleton class.
+	/// Tutorial message singleton class.
 	/// </summary>
 	public class StaffMessageTable : Vallara.Singleton<StaffMessageTable>
 	{
@@ -51,15 +51,15 @@ namespace GameSystem
 			string[] line_list = i_asset.text.Split( new char[] {'\n'} );
 			foreach( string line in line_list )
 			{
-				string[] char_list = line.Split( new char[] {','} );
-				if( char_list.Length < System.Enum.GetValues( typeof( EFormat ) ).Length )
+				string[] param_list = line.Split( new char[] {','} );
+				if( param_list.Length < System.Enum.GetValues( typeof( EFormat ) ).Length )
 				{
 					continue;
 				}
 
-				string id = char_list[ (int)EFormat.ID ];
-				string action = char_list[ (int)EFormat.Action ];
-				string text = char_list[ (int)EFormat.Text ];
+				string id = param_list[ (int)EFormat.ID ];
+				string action = param_list[ (int)EFormat.Action ];
+				string text = param_list[ (int)EFormat.Text ];
 
 				text = text.Replace( " ", "\n" );
 				text = text.Replace( "　", "\n" );

@@ -30,7 +30,7 @@ namespace GameSystem
             Midnight,
         }
 
-        enum EETimeZoneFormat
+        enum ETimeZoneFormat
         {
             Start=0,
 
@@ -100,10 +100,10 @@ namespace GameSystem
                 string timeZone = strArray[(int)enumData];
 
                 string[] timeZoneArray = timeZone.Split(',');
-                VallaraDebug.Assert(timeZoneArray.Length >= Enum.GetValues(typeof(EETimeZoneFormat)).Length, "Invalid time zone asset!");
+                VallaraDebug.Assert(timeZoneArray.Length >= Enum.GetValues(typeof(ETimeZoneFormat)).Length, "Invalid time zone asset!");
 
-                int start = int.Parse(timeZoneArray[(int)EETimeZoneFormat.Start]);
-                int end = int.Parse(timeZoneArray[(int)EETimeZoneFormat.End]);
+                int start = int.Parse(timeZoneArray[(int)ETimeZoneFormat.Start]);
+                int end = int.Parse(timeZoneArray[(int)ETimeZoneFormat.End]);
                 m_timeZoneList.Add( new TimeZoneInfo((ETimeZone)enumData,start,end));
             }
         }

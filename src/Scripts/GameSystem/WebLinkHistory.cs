@@ -48,9 +48,9 @@ namespace GameSystem
 
             List<WebsiteInfo> validList = new List<WebsiteInfo>();
             validList.AddRange(i_websiteList);
-            validList.RemoveAll((WebsiteInfo wetSite) =>
+            validList.RemoveAll((WebsiteInfo website) =>
             {
-                return IsWetsiteInHistory(wetSite.MainURL);
+                return IsWebsiteInHistory(website.MainURL);
             });
             
             if(validList.Count==0){
@@ -97,7 +97,7 @@ namespace GameSystem
             }
 
 
-            WebLinkText[] w = validList.ToArray();
+            WebLinkText[] usableLinks = validList.ToArray();
             validList.RemoveAll((WebLinkText webLink) =>
             {
                 return IsContentInHistory(i_siteURL, webLink.Url);
@@ -105,7 +105,7 @@ namespace GameSystem
 
             if (validList.Count == 0)
             {
-                validList.AddRange(w);
+                validList.AddRange(usableLinks);
                 m_contentHistory[i_siteURL].Clear();
             }
 
@@ -113,7 +113,7 @@ namespace GameSystem
             return validList[select];
         }
 
-        private bool IsWetsiteInHistory(string i_url)
+        private bool IsWebsiteInHistory(string i_url)
         {
             foreach (string url in m_siteHistory)
             {

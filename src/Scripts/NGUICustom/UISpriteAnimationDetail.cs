@@ -52,7 +52,7 @@ namespace NGUICustom
             // 一枚目の画像を設定する
             m_sprite = GetComponent<UISprite>();
             Vallara.VallaraDebug.NullAssert(m_sprite, "Not set m_sprite!");
-            if (m_actirve == true)
+            if (m_active == true)
             {
                 Reset();
             }
@@ -64,7 +64,7 @@ namespace NGUICustom
         private void Update()
         {
             // ループのみの場合変化しない処理は省く
-            if (m_actirve == true && 1 < m_animeList.Count && Application.isPlaying == true && 0.0f < AnimeTime)
+            if (m_active == true && 1 < m_animeList.Count && Application.isPlaying == true && 0.0f < AnimeTime)
             {
                 m_deltaTime += Time.deltaTime;
 
@@ -76,10 +76,10 @@ namespace NGUICustom
                     if (++m_index >= m_animeList.Count)
                     {
                         m_index = 0;
-                        m_actirve = Loop;
+                        m_active = Loop;
                     }
 
-                    if(m_actirve == true)
+                    if(m_active == true)
                     {
                         m_sprite.spriteName = m_animeList[m_index].Sprite;
                         if (m_useMakePixelPerfect == true)
@@ -101,7 +101,7 @@ namespace NGUICustom
         /// </summary>
         public void Reset()
         {
-            m_actirve = true;
+            m_active = true;
             m_index = 0;
             if (m_animeList.Count > 0)
             {
@@ -129,7 +129,7 @@ namespace NGUICustom
         /// </summary>
         public void Stop()
         {
-            m_actirve = false;
+            m_active = false;
         }
 
         // プライベートメンバ変数
@@ -145,7 +145,7 @@ namespace NGUICustom
         private UISprite m_sprite = null;
         private float m_deltaTime = 0.0f;
         private int m_index = 0;
-        private bool m_actirve = true;
+        private bool m_active = true;
 
         public event System.Action OnNextFrame = () => { };
         public event System.Action OnFinishAnimation = () => { };

@@ -46,11 +46,11 @@ namespace SaveSystem
 		private const string PLAYTIME_BOTTOM_KEY = "PlayTimeBottom";
 		private const string ENTERCOUNT_TOP_KEY = "EnterCountTop";
 		private const string ENTERCOUNT_BOTTOM_KEY = "EnterCountBottom";
-		private const string INSTALLDATE__KEY = "InstallDate";
-		private const string LASTPLAYDATE__KEY = "LastPlayDate";
+		private const string INSTALLDATE_KEY = "InstallDate";
+		private const string LASTPLAYDATE_KEY = "LastPlayDate";
 		private const string VIRALITYACTIONCOUNT_TOP_KEY = "ViralityActionCountTop";
 		private const string VIRALITYACTIONCOUNT_BOTTOM_KEY = "ViralityActionCountBottom";
-		private const string LASTVIRALITYDATE__KEY = "LastViralityDate";
+		private const string LASTVIRALITYDATE_KEY = "LastViralityDate";
 		private const string NOAHREWARDPOINT_KEY = "NoahRewardPoint";
 		private const string MINIGAMESCORELIST_KEY = "_MinigameScore_";
 		private const string MINIGAMEPLAYCOUNTLIST_KEY = "_MinigameCount";
@@ -358,18 +358,18 @@ namespace SaveSystem
 					continue;
 				}
 				int param = UnityEngine.PlayerPrefs.GetInt(paramKey);
-				int m_id = param & 0x0000ffff;		// 16bit
+				int mandragoraID = param & 0x0000ffff;		// 16bit
 				int lv = (param & 0x00ff0000) >> 16;	// 後で 8bit
 				int type = ((int)(param & 0xff000000)) >> 24;		// 先に 8bit
 				type = Mathf.Clamp(type, 0, Enum.GetValues(typeof(ESeedType)).Length-1);
 				ESeedType st = (ESeedType)type;
-				VallaraDebug.Log("Load "+paramKey+" : " + m_id +", "+st +", "+ lv);
+				VallaraDebug.Log("Load "+paramKey+" : " + mandragoraID +", "+st +", "+ lv);
 
 				string timeKey = baseKey+"_Time";
 				string str_time = UnityEngine.PlayerPrefs.GetString(timeKey);
 				DateTime plantedTime = new DateTime(Convert.ToInt64(str_time));
 				VallaraDebug.Log("Load "+timeKey+" : " + plantedTime.ToString());
-				gp_list.Add(new GrowPointInformation(plantedTime, st, m_id, lv));
+				gp_list.Add(new GrowPointInformation(plantedTime, st, mandragoraID, lv));
 			}
 			Singleton<SaveVariable>.Instance.GrowPoints = gp_list.ToArray();
 			VallaraDebug.Log("GetGrowField : " + length);
@@ -664,13 +664,13 @@ namespace SaveSystem
 			if( UnityEngine.PlayerPrefs.HasKey(BGMENABLE_KEY) )
 			{
 				int bgmIsEnable = UnityEngine.PlayerPrefs.GetInt(BGMENABLE_KEY);
-				SingletonMonoBehaviour<SoundManger>.Instance.BGMEnable = (bgmIsEnable != 0) ? true : false;
+				SingletonMonoBehaviour<SoundManger>.Instance.BGMEnable = bgmIsEnable != 0;
 				VallaraDebug.Log("Load BGMEnable: "+bgmIsEnable);
 			}
 			if( UnityEngine.PlayerPrefs.HasKey(SEENABLE_KEY) )
 			{
 				int seIsEnable = UnityEngine.PlayerPrefs.GetInt(SEENABLE_KEY);
-				SingletonMonoBehaviour<SoundManger>.Instance.SEEnable = (seIsEnable != 0) ? true : false;
+				SingletonMonoBehaviour<SoundManger>.Instance.SEEnable = seIsEnable != 0;
 				VallaraDebug.Log("Load SEEnable: "+seIsEnable);
 			}
 		}
@@ -724,12 +724,12 @@ namespace SaveSystem
 		private void SaveInstallDate()
 		{
 			// 保存されている場合はスルー
-			if( UnityEngine.PlayerPrefs.HasKey(INSTALLDATE__KEY) )
+			if( UnityEngine.PlayerPrefs.HasKey(INSTALLDATE_KEY) )
 			{
 				return;
 			}
 		
-			string key = INSTALLDATE__KEY;
+			string key = INSTALLDATE_KEY;
 			string param = Singleton<SaveVariable>.Instance.InstallDate.Ticks.ToString();
 			UnityEngine.PlayerPrefs.SetString(key, param);
 			VallaraDebug.Log("Save "+key+" : " + Singleton<SaveVariable>.Instance.InstallDate);
@@ -737,7 +737,7 @@ namespace SaveSystem
 
 		private void LoadInstallDate()
 		{
-			string key = INSTALLDATE__KEY;
+			string key = INSTALLDATE_KEY;
 			if( !UnityEngine.PlayerPrefs.HasKey(key) )
 			{
 				return;
@@ -750,7 +750,7 @@ namespace SaveSystem
 
 		private void SaveLastPlayDate()
 		{
-			string key = LASTPLAYDATE__KEY;
+			string key = LASTPLAYDATE_KEY;
 			string param = Singleton<SaveVariable>.Instance.LastPlayDate.Ticks.ToString();
 			UnityEngine.PlayerPrefs.SetString(key, param);
 			VallaraDebug.Log("Save "+key+" : " + Singleton<SaveVariable>.Instance.LastPlayDate);
@@ -758,7 +758,7 @@ namespace SaveSystem
 
 		private void LoadLastPlayDate()
 		{
-			string key = LASTPLAYDATE__KEY;
+			string key = LASTPLAYDATE_KEY;
 			if( !UnityEngine.PlayerPrefs.HasKey(key) )
 			{
 				return;
@@ -795,7 +795,7 @@ namespace SaveSystem
 		// 最後に拡散実行した日時
 		private void SaveLastViralityActionDate()
 		{
-			string key = LASTVIRALITYDATE__KEY;
+			string key = LASTVIRALITYDATE_KEY;
 			string param = Singleton<SaveVariable>.Instance.LastViralityDate.Ticks.ToString();
 			UnityEngine.PlayerPrefs.SetString(key, param);
 			VallaraDebug.Log("Save "+key+" : " + Singleton<SaveVariable>.Instance.LastViralityDate);
@@ -803,7 +803,7 @@ namespace SaveSystem
 
 		private void LoadLastViralityActionDate()
 		{
-			string key = LASTVIRALITYDATE__KEY;
+			string key = LASTVIRALITYDATE_KEY;
 			if( !UnityEngine.PlayerPrefs.HasKey(key) )
 			{
 				return;
@@ -838,10 +838,10 @@ namespace SaveSystem
 		
 		private void SaveMinigameScoreList()
 		{
-			foreach( var minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
+			foreach( GameSystem.Minigame.EMinigameType minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
 			{
-				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigameHiScoreList.ContainsKey((GameSystem.Minigame.EMinigameType)minigame),"Not set minigameScore! type=" + minigame);
-				List<int> scoreList = Singleton<SaveVariable>.Instance.MinigameHiScoreList[(GameSystem.Minigame.EMinigameType)minigame];
+				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigameHiScoreList.ContainsKey(minigame),"Not set minigameScore! type=" + minigame);
+				List<int> scoreList = Singleton<SaveVariable>.Instance.MinigameHiScoreList[minigame];
 				
 				for( int i = 0, length = scoreList.Count; i < length; ++i )
 				{
@@ -856,10 +856,10 @@ namespace SaveSystem
 		
 		private void LoadMinigameScoreList()
 		{
-			foreach( var minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
+			foreach( GameSystem.Minigame.EMinigameType minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
 			{
-				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigameHiScoreList.ContainsKey((GameSystem.Minigame.EMinigameType)minigame),"Not set minigameScore! type=" + minigame);
-				List<int> scoreList = Singleton<SaveVariable>.Instance.MinigameHiScoreList[(GameSystem.Minigame.EMinigameType)minigame];
+				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigameHiScoreList.ContainsKey(minigame),"Not set minigameScore! type=" + minigame);
+				List<int> scoreList = Singleton<SaveVariable>.Instance.MinigameHiScoreList[minigame];
 
 				for( int i = 0, length = scoreList.Count; i < length; ++i )
 				{
@@ -878,11 +878,11 @@ namespace SaveSystem
 		
 		private void SaveMinigamePlayCount()
 		{
-			foreach( var minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
+			foreach( GameSystem.Minigame.EMinigameType minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
 			{
-				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigamePlayCountList.ContainsKey((GameSystem.Minigame.EMinigameType)minigame),"Not set MinigamePlayCountList! type=" + minigame);
+				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigamePlayCountList.ContainsKey(minigame),"Not set MinigamePlayCountList! type=" + minigame);
 				string key = minigame + MINIGAMEPLAYCOUNTLIST_KEY;
-				int param = Singleton<SaveVariable>.Instance.MinigamePlayCountList[(GameSystem.Minigame.EMinigameType)minigame];
+				int param = Singleton<SaveVariable>.Instance.MinigamePlayCountList[minigame];
 				UnityEngine.PlayerPrefs.SetInt(key, param);
 				VallaraDebug.Log("Save "+key+" : " + param);
 			}
@@ -890,9 +890,9 @@ namespace SaveSystem
 		
 		private void LoadMinigamePlayCount()
 		{
-			foreach( var minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
+			foreach( GameSystem.Minigame.EMinigameType minigame in Enum.GetValues(typeof(GameSystem.Minigame.EMinigameType)) )
 			{
-				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigamePlayCountList.ContainsKey((GameSystem.Minigame.EMinigameType)minigame),"Not set MinigamePlayCountList! type=" + minigame);
+				VallaraDebug.Assert(Singleton<SaveVariable>.Instance.MinigamePlayCountList.ContainsKey(minigame),"Not set MinigamePlayCountList! type=" + minigame);
 
 				string key = minigame + MINIGAMEPLAYCOUNTLIST_KEY;
 				if( !UnityEngine.PlayerPrefs.HasKey( key ) )
@@ -900,7 +900,7 @@ namespace SaveSystem
 					continue;
 				}
 				int param = UnityEngine.PlayerPrefs.GetInt(key);
-				Singleton<SaveVariable>.Instance.MinigamePlayCountList[(GameSystem.Minigame.EMinigameType)minigame] = param;
+				Singleton<SaveVariable>.Instance.MinigamePlayCountList[minigame] = param;
 				VallaraDebug.Log("Load "+key+" : " + param);
 			}
 		}

@@ -41,7 +41,7 @@ namespace Vallara
         /// 1byte データの取得
         /// </summary>
         /// <returns>取得したデータ</returns>
-        public byte Getbyte()
+        public byte GetByte()
         {
             if (m_offset + 1 > m_length)
             {

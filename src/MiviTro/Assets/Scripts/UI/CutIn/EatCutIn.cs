@@ -69,7 +69,7 @@ namespace CutIn
 			get
 			{
 				return MandragoraSprite != null ?
-					GameSystem.GameUtility.AddComponentItNotFound<UISpriteAnimation>(MandragoraSprite.gameObject) :
+					GameSystem.GameUtility.AddComponentIfNotFound<UISpriteAnimation>(MandragoraSprite.gameObject) :
 					null;
 			}
 		}
@@ -79,7 +79,7 @@ namespace CutIn
 			get
 			{
 				return HamsterSprite != null ?
-					GameSystem.GameUtility.AddComponentItNotFound<UISpriteAnimation>(HamsterSprite.gameObject) :
+					GameSystem.GameUtility.AddComponentIfNotFound<UISpriteAnimation>(HamsterSprite.gameObject) :
 					null;
 			}
 		}
