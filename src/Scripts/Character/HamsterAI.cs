@@ -66,10 +66,10 @@ namespace Character
 
 
         // 暴れているときの移動スピード
-        private float m_shakeSpeed = default(int);
+        private float m_shakeSpeed = 0.0f;
 
         // 目的地との距離
-        private float m_targetSqrDistance = default(int);
+        private float m_targetSqrDistance = 0.0f;
 
         // 現在のフォント情報
         private HamFontInformation m_currentFontInfo = null;
@@ -78,16 +78,16 @@ namespace Character
         private Color m_defaultSpriteColor = default(Color);
 
         // デフォルトの表示深度
-        private int m_defaultSpriteDepth = default(int);
+        private int m_defaultSpriteDepth = 0;
 
         // ゴースト動作用のスピード
-        private float m_ghostSwingValue = default(int);
+        private float m_ghostSwingValue = 0.0f;
 
         // ゴースト動作用の角度
-        private float m_ghostSwingAngle = default(int);
+        private float m_ghostSwingAngle = 0.0f;
 
         // ゴースト動作用の中心位置
-        private float m_ghostSwingCenterPos = default(int);
+        private float m_ghostSwingCenterPos = 0.0f;
 
         // シェイク時のスプライト名
         [SerializeField]

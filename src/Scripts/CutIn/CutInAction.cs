@@ -40,11 +40,11 @@ namespace CutIn
       GameSystem.GameUtility.AttachParentGameObject(ref go, i_parent);
 
       // リストに登録
-      CutInAction powerCutIn = go.GetComponent<CutInAction>();
-      VallaraDebug.NullAssert(powerCutIn, "Not found component " + typeof(CutInAction));
-      CurrentCutInList.Add(powerCutIn);
+      CutInAction cutIn = go.GetComponent<CutInAction>();
+      VallaraDebug.NullAssert(cutIn, "Not found component " + typeof(CutInAction));
+      CurrentCutInList.Add(cutIn);
 
-      return powerCutIn;
+      return cutIn;
     }
   }
 }

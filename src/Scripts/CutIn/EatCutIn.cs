@@ -38,7 +38,7 @@ namespace CutIn
 		/// <summary>タイマー</summary>
 		private Timer m_timer = new Timer();
 		/// <summary>スクリプト終了フラグ</summary>
-		private bool m_finishdedScript;
+		private bool m_finishedScript;
 		/// <summary>終了予約</summary>
 		private bool m_reserveEnd;
 
@@ -189,38 +189,34 @@ namespace CutIn
 		{
 			VallaraDebug.NullAssert(i_script, "Not set i_script!");
 			VallaraDebug.NullAssert(i_obj, "Not set i_obj!");
-			var script = i_script;
-			var sprite = i_sprite;
-			var anime = i_anime;
-
-			i_obj.transform.localPosition = script.StartPosition;
-			var tween = TweenPosition.Begin(i_obj, script.Duration, script.EndPosition);
-			tween.delay = script.Delay;
+			i_obj.transform.localPosition = i_script.StartPosition;
+			var tween = TweenPosition.Begin(i_obj, i_script.Duration, i_script.EndPosition);
+			tween.delay = i_script.Delay;
 			if (i_finish)
 			{
 				tween.onFinished.Clear();
 				tween.onFinished.Add(new EventDelegate(OnFinishScript));
 			}
 
-			if (script.Animation)
+			if (i_script.Animation)
 			{
-				if (anime != null)
+				if (i_anime != null)
 				{
-					anime.namePrefix = script.Sprite;
-					anime.framesPerSecond = script.AnimeFrame;
-					anime.loop = script.AnimeLoop;
-					anime.ResetToBeginning(0);
+					i_anime.namePrefix = i_script.Sprite;
+					i_anime.framesPerSecond = i_script.AnimeFrame;
+					i_anime.loop = i_script.AnimeLoop;
+					i_anime.ResetToBeginning(0);
 				}
 			}
 			else
 			{
-				if (sprite != null)
+				if (i_sprite != null)
 				{
-					sprite.spriteName = script.Sprite;
-					sprite.MakePixelPerfect();
+					i_sprite.spriteName = i_script.Sprite;
+					i_sprite.MakePixelPerfect();
 				}
 
-				if (anime != null) { anime.framesPerSecond = 0; }
+				if (i_anime != null) { i_anime.framesPerSecond = 0; }
 			}
 			
 		}
@@ -278,7 +274,7 @@ namespace CutIn
 		/// </summary>
 		private void OnFinishScript()
 		{
-			m_finishdedScript = true;
+			m_finishedScript = true;
 		}
 
 		#region ステート
@@ -286,13 +282,13 @@ namespace CutIn
 		private void State_MandragoraComesUp_Begin()
 		{
 			SetMoveSprite(m_mandragoraScript.ComesUp, m_mandragoraObject, MandragoraSprite, MandragoraAnimation, true);
-			m_finishdedScript = false;
+			m_finishedScript = false;
 		}
 
 		private void State_MandragoraComesUp()
 		{
 			// もし終了していたら
-			if (m_finishdedScript) { m_fsmState.ChangeState(State_MandragoraWalk); }
+			if (m_finishedScript) { m_fsmState.ChangeState(State_MandragoraWalk); }
 		}
 
 		private void State_MandragoraComesUp_End()
@@ -303,13 +299,13 @@ namespace CutIn
 		private void State_MandragoraWalk_Begin()
 		{
 			SetMoveSprite(m_mandragoraScript.Walk, m_mandragoraObject, MandragoraSprite, MandragoraAnimation, true);
-			m_finishdedScript = false;
+			m_finishedScript = false;
 		}
 
 		private void State_MandragoraWalk()
 		{
 			// もし終了していたら
-			if (m_finishdedScript) { m_fsmState.ChangeState(State_PickUp); }
+			if (m_finishedScript) { m_fsmState.ChangeState(State_PickUp); }
 		}
 
 		private void State_MandragoraWalk_End()
@@ -321,7 +317,7 @@ namespace CutIn
 		{
 			var script = m_hamsterScript.PickUp;
 			HamsterAnimationDetail.SetList(script.AnimeList, script.Loop);
-			m_finishdedScript = false;
+			m_finishedScript = false;
 
 			// 演出開始時の処理
 			OnStartEat();
@@ -330,7 +326,7 @@ namespace CutIn
 		private void State_PickUp()
 		{
 			// もし終了していたら
-			if (m_finishdedScript) { m_fsmState.ChangeState(State_Eating); }
+			if (m_finishedScript) { m_fsmState.ChangeState(State_Eating); }
 		}
 
 		private void State_PickUp_End()
@@ -363,13 +359,13 @@ namespace CutIn
 		{
 			m_mandragoraObject.transform.localPosition = m_mandragoraScript.ComesUp.StartPosition;
 			SetMoveSprite(m_hamsterScript.ComesBack, m_hamsterObject, HamsterSprite, HamsterAnimation, true);
-			m_finishdedScript = false;
+			m_finishedScript = false;
 		}
 
 		private void State_ComeBack()
 		{
 			// もし終了していたら
-			if (m_finishdedScript)
+			if (m_finishedScript)
 			{
 				OnFinishCutIn();
 				Destroy(gameObject);

@@ -135,13 +135,13 @@ namespace CutIn
 		/// <returns></returns>
 		public UI.MessageWindow ShowMessageWindow(EMessageWindowType i_type, string[] i_messages)
 		{
-			var arrays = new System.Collections.Generic.List<UI.MessageWindow.MessageInfo>();
+			var messageInfoList = new System.Collections.Generic.List<UI.MessageWindow.MessageInfo>();
 			foreach (var message in i_messages)
 			{
-				arrays.Add(new UI.MessageWindow.MessageInfo(message));
+				messageInfoList.Add(new UI.MessageWindow.MessageInfo(message));
 			}
 
-			return ShowMessageWindow(i_type, arrays.ToArray());
+			return ShowMessageWindow(i_type, messageInfoList.ToArray());
 		}
 
 		/// <summary>

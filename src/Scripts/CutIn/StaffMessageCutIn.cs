@@ -89,7 +89,7 @@ namespace CutIn
 			m_messageWindow = GameSystem.GameUtility.FindComponent<MessageWindow>(gameObject);
 			VallaraDebug.NullAssert(m_messageWindow, "Not found MessageWindow!");
 			m_messageWindow.OnEndMessageCallback += OnFinishMessage;
-			m_messageWindow.OnOpendCallback += OnFinishedTween;
+			m_messageWindow.OnOpenedCallback += OnFinishedTween;
 			m_messageTimer.OnOver += OnFinishMessage;
 
 			RegistryState();

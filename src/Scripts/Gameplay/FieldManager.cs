@@ -292,7 +292,7 @@ namespace Gameplay {
             }
 
 
-            ulong destroyCount = hamsterCount - (ulong)Singleton<SaveVariable>.Instance.HamsterCount;
+            ulong destroyCount = hamsterCount - Singleton<SaveVariable>.Instance.HamsterCount;
             for (ulong j = 0; j < destroyCount; ++j) {
                 GameObject removeObj = GameVariable.SpawnHamsterAIs[0].gameObject;
                 GameVariable.SpawnHamsterAIs.Remove(removeObj.GetComponent<HamsterAI>());
@@ -308,11 +308,11 @@ namespace Gameplay {
         /// <param name="i_count">調整するハムスター数。</param>
         public void RegulateSpawnHamsterCount(ulong i_count) {
             ulong spawnCount = Singleton<SaveVariable>.Instance.HamsterCount < i_count ?
-                               (ulong)Singleton<SaveVariable>.Instance.HamsterCount : i_count;
+                               Singleton<SaveVariable>.Instance.HamsterCount : i_count;
 
             ulong spawnedCount = (ulong)GameVariable.SpawnHamsterAIs.Count;
-            ulong mCount = spawnCount > spawnedCount ? spawnCount - spawnedCount : 0;
-            for (ulong i = 0; i < mCount; ++i) {
+            ulong addCount = spawnCount > spawnedCount ? spawnCount - spawnedCount : 0;
+            for (ulong i = 0; i < addCount; ++i) {
                 SpawnCharacter(GetRandomFieldPosition());
             }
         }
@@ -361,8 +361,8 @@ namespace Gameplay {
                 Vector3 tPos = GetRandomFieldPosition();
                 Vector3 fPos = tPos;
                 fPos.y = m_fieldBGObject.gameObject.transform.localPosition.y +
-                    (float)m_fieldBGObject.height * 0.5f;
-                fPos.y += (float)sprite.height;
+                    m_fieldBGObject.height * 0.5f;
+                fPos.y += sprite.height;
 
 
                 // 落下開始
@@ -477,7 +477,7 @@ namespace Gameplay {
 
 
             //フィールド外か
-            Vector3 tpos = (Vector3)GameInput.GetTouchPosition();
+            Vector3 tpos = GameInput.GetTouchPosition();
             Vector3 vpos = m_fieldCamera.ScreenToViewportPoint(tpos);
             if (vpos.x < 0 || vpos.x > 1 ||
                 vpos.y < 0 || vpos.y > 1) {

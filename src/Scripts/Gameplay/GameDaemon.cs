@@ -124,7 +124,7 @@ namespace Gameplay
 		{
 			base.Awake();
 			
-			Application.targetFrameRate = (int)m_fps == (int)EFps.Fps30 ? 30 : 60;
+			Application.targetFrameRate = m_fps == EFps.Fps30 ? 30 : 60;
 			
 			Screen.autorotateToLandscapeLeft    = false;  
 			Screen.autorotateToLandscapeRight   = false;  
@@ -230,7 +230,7 @@ namespace Gameplay
                 return;
             }
             m_initializeState = EInitializeState.Initializing;
-            m_onFinisheInitialize.Add( i_callback );
+            m_onFinishInitialize.Add( i_callback );
             StartCoroutine( "InitializeGameCoroutine" );
         }
 
@@ -258,7 +258,7 @@ namespace Gameplay
 			Singleton<NoahManager>.Instance.Initialize( gameObject );
 		}
 	
-		private IEnumerable CrateTable()
+		private IEnumerable CreateTable()
 		{
 			//テーブル読込
             Singleton<GameData>.Instance.LoadAssetFile( 
@@ -400,7 +400,7 @@ namespace Gameplay
 
         #region CoRoutine
 
-        private List<System.Action<EInitializeState>> m_onFinisheInitialize 
+        private List<System.Action<EInitializeState>> m_onFinishInitialize 
             = new List<System.Action<EInitializeState>>();
         private const string STATE_MANAGER_PATH = "GameMain/StateManager";
         private const string SOUND_MANAGER_PATH = "GameMain/SoundManger";
@@ -440,7 +440,7 @@ namespace Gameplay
 			VallaraDebug.Log("InitializeGame");
 
 			Singleton<GameSystem.Social.NoahManager>.Instance.InitializeGUID();
-			foreach( var c in CrateTable() )
+			foreach( var c in CreateTable() )
 			{
 				yield return c;
 			}
@@ -475,11 +475,11 @@ namespace Gameplay
 
 			Singleton<NoahManager>.Instance.GetRewardPoint();
 
-			m_onFinisheInitialize.ForEach( (System.Action<EInitializeState> func) =>
+			m_onFinishInitialize.ForEach( (System.Action<EInitializeState> func) =>
         {
 				func( m_initializeState );
 			} );
-			m_onFinisheInitialize.Clear();
+			m_onFinishInitialize.Clear();
         }
         #endregion
 

@@ -63,7 +63,7 @@ namespace Gameplay
             return m_resourceList.Find( ( StateResourceInfo param ) => { return param.State == i_state; } );
         }
 
-        private void SetEnableUserControll( bool i_enable )
+        private void SetEnableUserControl( bool i_enable )
         {
             List<Camera> cameras = new List<Camera>( Camera.allCameras );
             cameras.ForEach( ( Camera cam ) =>
@@ -74,7 +74,7 @@ namespace Gameplay
                     uiCam.enabled = i_enable;
                 }
             } );
-            UIBase.AndroidReturnEnagle = i_enable;
+            UIBase.AndroidReturnEnable = i_enable;
         }
         #endregion
 
@@ -105,7 +105,7 @@ namespace Gameplay
             //----------------
             // フェードアウト
             //----------------
-            SetEnableUserControll( false );
+            SetEnableUserControl( false );
             FadeController.Instance.OnFadeOutFinished += OnFadeOutFinished;
             FadeController.Instance.StartFadeOut();
         }
@@ -195,7 +195,7 @@ namespace Gameplay
             // フェードイン終了処理解除
             FadeController.Instance.OnFadeInFinished -= OnFadeInFinished;
 
-            SetEnableUserControll( true );
+            SetEnableUserControl( true );
         }
 
         private void OnDestroyUI( UIBase i_ui )

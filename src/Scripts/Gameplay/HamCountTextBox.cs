@@ -22,7 +22,7 @@ namespace Gameplay
         /// <summary>
         /// 数値表示時の後ろにつく文字
         /// </summary>
-        private const string SUFFIX_NUBMER_TEXT = " ひき";
+        private const string SUFFIX_NUMBER_TEXT = " ひき";
 
 
 
@@ -184,7 +184,7 @@ namespace Gameplay
             {
                 case ETextType.Number:
                     {
-                        txt = GetNumberText(i_count) + SUFFIX_NUBMER_TEXT;
+                        txt = GetNumberText(i_count) + SUFFIX_NUMBER_TEXT;
                         break;
                     }
                 case ETextType.Title:

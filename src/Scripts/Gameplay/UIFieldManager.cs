@@ -10,7 +10,7 @@ namespace Gameplay
 
         public static readonly string FIELD_RESOURCE = "GameMain/UIField";
 
-        private const int s_depthIncrement = 100;
+        private const int DEPTH_INCREMENT = 100;
 
         #region MonoBehavior
         protected override void Awake()
@@ -33,12 +33,10 @@ namespace Gameplay
                                                   , EPosition i_posType = EPosition.Center
                                                   )
         {
-            float depth = i_depth;
-
             return CreateFieldGeneric( FIELD_RESOURCE
                                        , i_name
                                        , 0
-                                       , depth
+                                       , i_depth
                                        , i_posType );
         }
 
@@ -50,11 +48,11 @@ namespace Gameplay
         public void PushPanel()
         {
             DeactivatePanel( this.FrontPanel );
-            UIPanel pannel = Instantiate( m_defaultPanelPrefab ) as UIPanel;
-            GameSystem.GameUtility.AttachParentGameObject( pannel.gameObject, this.MainCamera.gameObject );
-            pannel.depth = FrontPanelDepth() + s_depthIncrement;
+            UIPanel panel = Instantiate( m_defaultPanelPrefab ) as UIPanel;
+            GameSystem.GameUtility.AttachParentGameObject( panel.gameObject, this.MainCamera.gameObject );
+            panel.depth = FrontPanelDepth() + DEPTH_INCREMENT;
 
-            m_widowPanelList.Push( pannel );
+            m_windowPanelList.Push( panel );
 
             if( m_effectCamera != null )
             {
@@ -64,16 +62,16 @@ namespace Gameplay
 
         public void PopPanel()
         {
-            if( m_widowPanelList.Count == 0 )
+            if( m_windowPanelList.Count == 0 )
             {
                 return;
             }
 
-            m_widowPanelList.Pop();
+            m_windowPanelList.Pop();
 
             ActivatePanel( this.FrontPanel );
 
-            if( m_widowPanelList.Count == 0
+            if( m_windowPanelList.Count == 0
                 && m_effectCamera != null )
             {
                 m_effectCamera.enabled = true;
@@ -84,19 +82,19 @@ namespace Gameplay
         #region Private Method
         private UIPanel FindFrontPanel()
         {
-            if( m_widowPanelList.Count == 0 )
+            if( m_windowPanelList.Count == 0 )
             {
                 return this.MainPanel;
             }
 
-            return m_widowPanelList.Peek();
+            return m_windowPanelList.Peek();
         }
 
         private int FrontPanelDepth()
         {
-            UIPanel poutTop = FindFrontPanel();
-            int depth = poutTop.depth;
-            UIPanel[] children = poutTop.GetComponentsInChildren<UIPanel>();
+            UIPanel frontPanel = FindFrontPanel();
+            int depth = frontPanel.depth;
+            UIPanel[] children = frontPanel.GetComponentsInChildren<UIPanel>();
             foreach( UIPanel child in children )
             {
                 if( depth < child.depth )
@@ -167,7 +165,7 @@ namespace Gameplay
         public UIPanel FrontPanel { get { return FindFrontPanel(); } }
         #endregion
         #region Private Field
-        private Stack<UIPanel> m_widowPanelList = new Stack<UIPanel>();
+        private Stack<UIPanel> m_windowPanelList = new Stack<UIPanel>();
 
         private List<CollisionInfo> m_infoList = new List<CollisionInfo>();
         #endregion

@@ -70,7 +70,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 	private int m_rareMandragoraID = 0;  // もっとも希少価値の高いマンドラゴラのID.
 	private TweenAlpha m_currentTweenAlpha;  // Alpha用現在のアニメーション.
 	private TweenPosition m_currentTweenPos;  // Position用現在のアニメーション.
-	private int m_shotingCount  = 0;  // とりいれ中のオブジェクトの数.
+	private int m_shootingCount  = 0;  // とりいれ中のオブジェクトの数.
 	private bool m_countUpFlag = false;  // ハムカウント増加しているかフラグ.
 	private bool m_prevShakeFlag = true;  // ゲーム初めにパンをしていたか.
 
@@ -234,12 +234,12 @@ internal class FieldEatCutInMenu : FieldMenuBase
 	/// <summary>
 	/// _mandragora falls.
 	/// </summary>
-	protected void MandragoraFalls(int[] i_mandragorList) {
+	protected void MandragoraFalls(int[] i_mandragoraList) {
 		Vallara.Singleton<GameSystem.CharacterFontTable>.Instance.ResetPosition();
 
 		Vallara.VallaraDebug.NullAssert (Gameplay.FieldManager.Instance, "Not created FieldManager!");
 
-		Gameplay.FieldManager.Instance.MandragoraFalls (i_mandragorList);
+		Gameplay.FieldManager.Instance.MandragoraFalls (i_mandragoraList);
 	}
 
 	/// <summary>
@@ -346,7 +346,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 		Vallara.VallaraDebug.NullAssert (i_cropItem, "Not set i_cropItem!");
 
 		// カウント初期化.
-		m_shotingCount = 0;
+		m_shootingCount = 0;
 
 		m_countUpFlag = false;
 
@@ -357,7 +357,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 		// とりいれた際に吹き飛んで行く先の座標作成.
 		BoxCollider2D collider2d = m_shotTarget.GetComponent<BoxCollider2D> ();
 		Vector2 halfSize = new Vector2 (collider2d.size.x * 0.5f, collider2d.size.y * 0.5f);
-		Vector2 targetPosition = (Vector2)m_shotTarget.transform.localPosition;
+		Vector2 targetPosition = m_shotTarget.transform.localPosition;
 		Vector2 scatterStartPosition = targetPosition - halfSize;  // ちらばり開始座標.
 		Vector2 scatterEndPosition = targetPosition + halfSize;  // ちらばり終了座標.
 
@@ -370,10 +370,10 @@ internal class FieldEatCutInMenu : FieldMenuBase
 			currentObj.StartShot(mandragoraInfo, scatterPosition);
 
 			// カウント増加.
-			m_shotingCount++;
+			m_shootingCount++;
 
 			// 個数分処理していたら終了.
-			if (i_cropItem.Count <= m_shotingCount) {
+			if (i_cropItem.Count <= m_shootingCount) {
 				break;
 			}
 		}
@@ -430,7 +430,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 	private void OnFinishShot()
 	{
 		m_countUpFlag = true;
-		m_shotingCount--;
+		m_shootingCount--;
 	}
 
 	//-------------------------------------------------
@@ -509,7 +509,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 	private void State_Shot()
 	{
 		// ハムカウントアップ更新.
-		if ((m_countUpFlag || m_shotingCount <= 0) && m_currentHistoryIndex > 0) {
+		if ((m_countUpFlag || m_shootingCount <= 0) && m_currentHistoryIndex > 0) {
 			// ハムカウントアップ時間更新.
 			m_countUpTimer.Update ();
 
@@ -523,7 +523,7 @@ internal class FieldEatCutInMenu : FieldMenuBase
 		}
 
 		// 飛ばしたとりいれオブジェクト再生ここまで.
-		if (m_shotingCount <= 0) {
+		if (m_shootingCount <= 0) {
 			// ハムカウントアップしているならここで終了するまで待つ.
 			if (m_currentHistoryIndex > 0 && !m_countUpTimer.IsOver ()) {
 				return;

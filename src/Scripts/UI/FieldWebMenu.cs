@@ -104,10 +104,10 @@ namespace UI
             // エリアをバナー画像のサイズに合わせる
             // （バナー画像はバナー画像エリアの中に収まっている必要がある）
             float rateOfWidthInBG = (float)m_siteBannerBG.width / (float)m_siteBannerSprite.width;
-            float rateOfHightInBG = (float)m_siteBannerBG.height / (float)m_siteBannerSprite.height;
+            float rateOfHeightInBG = (float)m_siteBannerBG.height / (float)m_siteBannerSprite.height;
 
             // 小さいほうの値を取る
-            float targetRate = Mathf.Min(rateOfWidthInBG, rateOfHightInBG) * BANNER_SIZE_PERCENT;
+            float targetRate = Mathf.Min(rateOfWidthInBG, rateOfHeightInBG) * BANNER_SIZE_PERCENT;
 
             // 作用するとサイズが変わる
             Vector3 newScale = m_siteBannerObject.transform.localScale;
@@ -138,13 +138,13 @@ namespace UI
             GameVariable.SpawnHamsterAIs.ForEach(ai => { ai.ResetSpace(LOAD_WEB_TIME); });
 
             // サイトを読み込むコルーチンを呼び出す
-            StartCoroutine("LoadRSSWardCoroutine");
+            StartCoroutine("LoadRSSWordCoroutine");
             Social.FlurryManager.Instance.SendLogEvent(Social.EFlurryID.HamSearch);
         }
 
         void StopLoadRSS()
         {
-            StopCoroutine("LoadRSSWardCoroutine");
+            StopCoroutine("LoadRSSWordCoroutine");
             RegulateHamsterCount();
 
             if (m_loadingRSSTimer.TimeElapsed >= DEFAULT_MOVE_TIME)
@@ -172,9 +172,9 @@ namespace UI
             LoadRSSText();
         }
 
-        System.Collections.IEnumerator LoadRSSWardCoroutine()
+        System.Collections.IEnumerator LoadRSSWordCoroutine()
         {
-            VallaraDebug.Log("Start LoadRSSWardCoroutine");
+            VallaraDebug.Log("Start LoadRSSWordCoroutine");
 
             // WebsiteListが空ではないか判定
             WebsiteInfo[] websiteList = GameFixedValue.WebsiteList;
@@ -204,7 +204,7 @@ namespace UI
                     UpdateBanner(currentWebsite.Banner);
                 }
             }
-            VallaraDebug.Log("End LoadRSSWardCoroutine time=" + m_loadingRSSTimer.TimeElapsed);
+            VallaraDebug.Log("End LoadRSSWordCoroutine time=" + m_loadingRSSTimer.TimeElapsed);
 
             if (SaveSystem.SaveVariable.Instance.HamSearchCountList[TextTable.ETextType.WebSearch] < 99999999)
             {

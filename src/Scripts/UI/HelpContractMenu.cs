@@ -11,9 +11,9 @@ namespace UI
         {
             base.Awake();
 
-            MessageWindow MSGWindow = MessageWindow.CreateWindow( EMessageWindowType.Terms, this.gameObject );
-            MSGWindow.Show();
-            MSGWindow.OnClosedCallback += OnClosedWindow;
+            MessageWindow window = MessageWindow.CreateWindow( EMessageWindowType.Terms, this.gameObject );
+            window.Show();
+            window.OnClosedCallback += OnClosedWindow;
         }
         #endregion
         #region Event Method

@@ -9,9 +9,9 @@ namespace UI
         protected override void Awake()
         {
             base.Awake();
-            MessageWindow MSGWindow = MessageWindow.CreateWindow( EMessageWindowType.UpdateInformation, this.gameObject );
-            MSGWindow.Show();
-            MSGWindow.OnClosedCallback += OnClosedWindow;
+            MessageWindow window = MessageWindow.CreateWindow( EMessageWindowType.UpdateInformation, this.gameObject );
+            window.Show();
+            window.OnClosedCallback += OnClosedWindow;
         }
         #endregion
         #region Event Method

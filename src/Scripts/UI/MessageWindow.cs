@@ -62,7 +62,7 @@ namespace UI
         // パラメータ
         //==========================================================================================
         // ウィンドウ表示完了時に呼ばれるコールバック
-        public event System.Action<MessageWindow> OnOpendCallback = delegate { };
+        public event System.Action<MessageWindow> OnOpenedCallback = delegate { };
 
         // ウィンドウが消えた時に呼ばれるコールバック
         public event System.Action<MessageWindow> OnClosedCallback = delegate { };
@@ -80,7 +80,7 @@ namespace UI
         private EAction m_actionType = EAction.Scale; // 開く/閉じるアクションの種類
 
         [SerializeField]
-        private AnimationCurve m_opneAnimationCurve = new AnimationCurve(   // 開くアニメーションカーブ
+        private AnimationCurve m_openAnimationCurve = new AnimationCurve(   // 開くアニメーションカーブ
             new Keyframe(0.0f, 0.0f, 0.0f, 1.0f),
             new Keyframe(1.0f, 1.0f, 1.0f, 0.0f)
             );
@@ -462,7 +462,7 @@ namespace UI
                 pos.y += Screen.height * 2.0f;
                 tween = TweenPosition.Begin( gameObject, m_openActionTime, pos );
             }
-            tween.animationCurve = m_opneAnimationCurve;
+            tween.animationCurve = m_openAnimationCurve;
             tween.onFinished.Clear();
             tween.onFinished.Add( new EventDelegate( OnFinishedTween ) );
             
@@ -479,7 +479,7 @@ namespace UI
 
         private void State_Opening_End()
         {
-            OnOpendCallback.Invoke( this );
+            OnOpenedCallback.Invoke( this );
         }
         
         // Show状態

@@ -15,7 +15,7 @@ namespace UI
 			base.Awake();
 
 			MessageWindow window = MessageWindow.CreateWindow(EMessageWindowType.Terms, gameObject);
-			window.OnOpendCallback += OnOpenedWindow;
+			window.OnOpenedCallback += OnOpenedWindow;
 			window.OnClosedCallback += OnClosedWindow;
 		}
 

@@ -30,7 +30,7 @@ namespace UI
             ulong addCount = sv.AddHamsterCount;
             ulong bombCount = sv.BombHamsterCount;
             int killedCount = sv.PlayerKilledHamsterCount;
-            int deadSearhCount = sv.DeadSearchHamsterCount;
+            int deadSearchCount = sv.DeadSearchHamsterCount;
             ulong minigameBetCount = sv.MinigameBetCount;
 
             ulong cropCount = sv.GetCropCount();
@@ -55,7 +55,7 @@ namespace UI
             CreateMenuObject("増えたハムスターの総数", addCount.ToString() + "匹");
             CreateMenuObject("自爆したハムスターの総数", bombCount.ToString() + "匹");
             CreateMenuObject("指で押しつぶしたハムスターの総数", killedCount.ToString() + "匹");
-            CreateMenuObject("占いで死んだハムスターの総数", deadSearhCount.ToString() + "匹");
+            CreateMenuObject("占いで死んだハムスターの総数", deadSearchCount.ToString() + "匹");
             CreateMenuObject("賭け事に使われたハムスターの総数", minigameBetCount.ToString() + "匹");
             CreateMenuObject("全マンドラゴラの総収穫数", cropCount.ToString() + "匹");
             CreateMenuObject("総プレイ時間 ", playTimeStr);
@@ -72,13 +72,13 @@ namespace UI
         /// </summary>
         void CreateMenuObject(string i_titleStr, string i_paramStr)
         {
-            GameObject prefab = Vallara.Singleton<GameSystem.ResourceCache>.Instance.LoadGameObject(m_panelMenuPath);
-            GameSystem.GameUtility.AttachParentGameObject(ref prefab, m_scrollGrid.gameObject);
+            GameObject panelObj = Vallara.Singleton<GameSystem.ResourceCache>.Instance.LoadGameObject(m_panelMenuPath);
+            GameSystem.GameUtility.AttachParentGameObject(ref panelObj, m_scrollGrid.gameObject);
 
             // オブジェクトに名前をつける(番号_Parameter)
-            prefab.name = m_scrollGrid.gameObject.transform.childCount.ToString("D2") + "_Parameter";
+            panelObj.name = m_scrollGrid.gameObject.transform.childCount.ToString("D2") + "_Parameter";
 
-            TotalPanelMenu ctrl = prefab.GetComponent<TotalPanelMenu>();
+            TotalPanelMenu ctrl = panelObj.GetComponent<TotalPanelMenu>();
             Vallara.VallaraDebug.NullAssert(ctrl, "Not found " + typeof(TotalPanelMenu));
 
             ctrl.TitleText = i_titleStr;

@@ -87,7 +87,7 @@ namespace UI
         /// <summary>
         /// アンドロイドの戻るボタンが有効かどうか
         /// </summary>
-        public static bool AndroidReturnEnagle { get; set; }
+        public static bool AndroidReturnEnable { get; set; }
 
 
         protected virtual void Awake()
@@ -99,7 +99,7 @@ namespace UI
         {
             if (Application.platform == RuntimePlatform.Android
               && Input.GetKeyDown(KeyCode.Escape)
-              && AndroidReturnEnagle
+              && AndroidReturnEnable
               && !MessageWindow.IsExistWindow
               && (Vallara.Singleton<SaveSystem.SaveVariable>.Instance.TutorialStep == Tutorial.ETutorialStep.Complete))
             {

@@ -10,7 +10,7 @@ namespace Gameplay.Window
 	/// </summary>
 	class CounterWindow : MessageWindow
 	{
-		private const string SUFFIX_NUBMER_TEXT = " ひき";
+		private const string SUFFIX_NUMBER_TEXT = " ひき";
 
 		[SerializeField]
 		[Header("Counter")]
@@ -60,7 +60,7 @@ namespace Gameplay.Window
 
 		private void ApplyCount(ulong i_count)
 		{
-			Message = i_count.ToString("#,0") + SUFFIX_NUBMER_TEXT;
+			Message = i_count.ToString("#,0") + SUFFIX_NUMBER_TEXT;
 		}
 	}
 }
