@@ -314,7 +314,7 @@ namespace Character
         // 力をためているならエフェクトを生成
         if(m_seedLevel > 0 && m_energyEffect == null)
         {
-          m_energyEffect = CrateEffect(m_effectInfo.EnergyPath);
+          m_energyEffect = CreateEffect(m_effectInfo.EnergyPath);
         }
       }
     }
@@ -327,7 +327,7 @@ namespace Character
 
     private void OnDestroy()
     {
-      ClearEnegyEffect();
+      ClearEnergyEffect();
       ClearPowerEffect();
     }
 
@@ -455,7 +455,7 @@ namespace Character
     /// </summary>
     public void CreatePowerEffect()
     {
-      m_powerEffectList.Add(CrateEffect(m_effectInfo.PowerPath));
+      m_powerEffectList.Add(CreateEffect(m_effectInfo.PowerPath));
     }
 
     /// <summary>
@@ -476,13 +476,13 @@ namespace Character
     /// </summary>
     public void CreateUniteEffect()
     {
-      ClearEnegyEffect();
-      m_energyEffect = CrateEffect(m_effectInfo.UnitePath);
+      ClearEnergyEffect();
+      m_energyEffect = CreateEffect(m_effectInfo.UnitePath);
     }
     /// <summary>
     /// エネルギーのエフェクトをクリアする
     /// </summary>
-    public void ClearEnegyEffect()
+    public void ClearEnergyEffect()
     {
       if(m_energyEffect != null)
       {
@@ -538,7 +538,7 @@ namespace Character
     /// </summary>
     /// <param name="i_path"></param>
     /// <returns></returns>
-    private GameObject CrateEffect(string i_path)
+    private GameObject CreateEffect(string i_path)
     {
       GameObject effect = Singleton<GameSystem.ResourceCache>.Instance.LoadGameObject(i_path);
 
@@ -618,13 +618,13 @@ namespace Character
     private void OnFinishLeafBreakAnimation()
     {
       UITweener tweener = TweenAlpha.Begin(m_sprite.gameObject, m_leafAlphaTime, 0.0f);
-      tweener.onFinished.Add(new EventDelegate(OnFinishLeafAlphaAnimaton));
+      tweener.onFinished.Add(new EventDelegate(OnFinishLeafAlphaAnimation));
     }
 
     /// <summary>
     /// 葉がαで薄くなるアニメーションが終わったら
     /// </summary>
-    private void OnFinishLeafAlphaAnimaton()
+    private void OnFinishLeafAlphaAnimation()
     {
       Destroy(gameObject);
     }
@@ -724,7 +724,7 @@ namespace Character
           // エネルギーを出していなければ生成
           if(m_energyEffect == null)
           {
-            m_energyEffect = CrateEffect(m_effectInfo.EnergyPath);
+            m_energyEffect = CreateEffect(m_effectInfo.EnergyPath);
           }
 
           // ノルマを通知
@@ -750,7 +750,7 @@ namespace Character
     /// </summary>
     private void State_Break_Begin()
     {
-      m_seedLevel = SeedInfo.GetBombLeve();
+      m_seedLevel = SeedInfo.GetBombLevel();
       ApplyLeafSprite();
 
       m_leafAnimation.ResetToBeginning(0);
@@ -762,9 +762,9 @@ namespace Character
 
       DeleteGrowPoint();
 
-      CrateEffect(m_effectInfo.BreakPath);
+      CreateEffect(m_effectInfo.BreakPath);
 
-      ClearEnegyEffect();
+      ClearEnergyEffect();
     }
 
     /// <summary>
@@ -782,15 +782,15 @@ namespace Character
     /// </summary>
     private void State_Idle_Begin()
     {
-      ClearEnegyEffect();
+      ClearEnergyEffect();
 
       // 葉を隠す
       m_leafAnimation.enabled = false;
 
       // スプライトの画像を成長最終段階のものに差し替え
-      Mandragora.MandragoraInformation m_info = Singleton<Mandragora.MandragoraTable>.Instance.GetInfo(MandragoraID);
-      m_info.ChangeAtlas(m_sprite);
-      m_sprite.spriteName = m_info.GrowSprite;
+      Mandragora.MandragoraInformation info = Singleton<Mandragora.MandragoraTable>.Instance.GetInfo(MandragoraID);
+      info.ChangeAtlas(m_sprite);
+      m_sprite.spriteName = info.GrowSprite;
       m_sprite.pivot = UIWidget.Pivot.Bottom;
 
       // ごそごそしてるようにする
@@ -801,14 +801,14 @@ namespace Character
       }
       else
       {
-        m_idleUITweener = TweenScale.Begin(m_sprite.gameObject, m_info.IdleAnimeSpeed, m_info.GetIdleAnimationScale(m_sprite));
+        m_idleUITweener = TweenScale.Begin(m_sprite.gameObject, info.IdleAnimeSpeed, info.GetIdleAnimationScale(m_sprite));
         m_idleUITweener.style = UITweener.Style.PingPong;
       }
 
-      m_runAnimation.namePrefix = m_info.MoveSprite;
+      m_runAnimation.namePrefix = info.MoveSprite;
 
       // 合体したエフェクトを作る
-      if(m_info.EnableUnitEffect)
+      if(info.EnableUnitEffect)
       {
         CreateUniteEffect();
       }
@@ -852,7 +852,7 @@ namespace Character
     /// </summary>
     private void State_Idle_End()
     {
-      ClearEnegyEffect();
+      ClearEnergyEffect();
     }
 
     /// <summary>

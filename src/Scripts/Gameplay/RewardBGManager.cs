@@ -37,8 +37,8 @@ namespace Gameplay
 				RewardInformation info = Singleton<RewardTable>.Instance.GetInformation(value);
 				VallaraDebug.NullAssert(info, "Not found reward! id=" + value);
 
-				var go = Singleton<ResourceCache>.Instance.LoadResource(info.AtlasPass) as GameObject;
-				VallaraDebug.NullAssert(go, "Not found atlas! path=" + info.AtlasPass);
+				var go = Singleton<ResourceCache>.Instance.LoadResource(info.AtlasPath) as GameObject;
+				VallaraDebug.NullAssert(go, "Not found atlas! path=" + info.AtlasPath);
 
 				m_rewardSprite.atlas = go.GetComponent<UIAtlas>();
 				m_rewardSprite.spriteName = info.Sprite;

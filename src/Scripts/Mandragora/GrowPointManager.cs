@@ -58,8 +58,8 @@ namespace Mandragora
 		{
 			m_pointList = new GrowPointInformation[m_heightSize, m_widthSize];
 
-			var wkList = Singleton<SaveVariable>.Instance.GrowPoints;
-			if( wkList == null )
+			var savedPoints = Singleton<SaveVariable>.Instance.GrowPoints;
+			if( savedPoints == null )
 				return;
 
 			int heightSize = Singleton<SaveVariable>.Instance.FarmPointHeightSize;
@@ -67,12 +67,12 @@ namespace Mandragora
 			heightSize = Mathf.Max(heightSize, DEFAULT_HEIGHT);
 			widthSize = Mathf.Max(widthSize, DEFAULT_WIDTH);
 
-			for( int horiIndex=0; horiIndex<heightSize; ++horiIndex )
+			for( int heightIndex=0; heightIndex<heightSize; ++heightIndex )
 			{
-				for( int vertIndex=0; vertIndex<widthSize; ++vertIndex )
+				for( int widthIndex=0; widthIndex<widthSize; ++widthIndex )
 				{
-					int tableIndex = horiIndex * widthSize + vertIndex;
-					m_pointList[horiIndex, vertIndex] = wkList[tableIndex];
+					int tableIndex = heightIndex * widthSize + widthIndex;
+					m_pointList[heightIndex, widthIndex] = savedPoints[tableIndex];
 				}
 			}
 		}
@@ -181,14 +181,14 @@ namespace Mandragora
 			{
 				var hIndex = cur.HeightIndex;
 				var wIndex = cur.WidthIndex;
-				var mmID = cur.AfterMandragoraID;
-				if( mmID == 0 )
+				var afterID = cur.AfterMandragoraID;
+				if( afterID == 0 )
 				{
 					ClearGrowPointInformation(hIndex, wIndex);
 				}
 				else
 				{
-					SetEditGrowPointInformation(hIndex, wIndex, mmID);
+					SetEditGrowPointInformation(hIndex, wIndex, afterID);
 				}
 			}
 			return mergeInfo;

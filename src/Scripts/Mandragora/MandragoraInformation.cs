@@ -220,8 +220,7 @@ namespace Mandragora
 
 				var dayOfWeek	= (int)date.DayOfWeek;
 				var timeZone	= (int)Singleton<TextTable>.Instance.GetCurrentTimeZone();
-				var ans			= m_oddsList[dayOfWeek, timeZone];
-				return ans;
+				return m_oddsList[dayOfWeek, timeZone];
 			}
 		}
 
@@ -311,8 +310,8 @@ namespace Mandragora
 		/// </summary>
 		public ESeedType GetCanEasySeed()
 		{
-			return (ESeedType)(	(HiSpeedSeed != 0) ? ESeedType.HiSpeed : 
-								(NormalSeed != 0) ? ESeedType.Normal : ESeedType.Heavy);
+			return	(HiSpeedSeed != 0) ? ESeedType.HiSpeed : 
+					(NormalSeed != 0) ? ESeedType.Normal : ESeedType.Heavy;
 		}
 
 		/// <summary>
@@ -333,8 +332,8 @@ namespace Mandragora
 		public MandragoraInformation( List<string> i_formatData )
 		{
 			int dayNum				= System.Enum.GetValues(typeof(System.DayOfWeek)).Length;
-			int timeZone			= System.Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
-			m_oddsList				= new float[dayNum, timeZone];
+			int timeZoneNum			= System.Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
+			m_oddsList				= new float[dayNum, timeZoneNum];
 			Format(i_formatData);
 		}
 
@@ -371,7 +370,7 @@ namespace Mandragora
 
 			IdleAnimeSpeed = float.Parse(i_formatData[(int)EFormat.IdleAnimeSpeed], CultureInfo.InvariantCulture);
 			IdleAnimeScale = float.Parse(i_formatData[(int)EFormat.IdleAnimeScale], CultureInfo.InvariantCulture);
-			EnableUnitEffect = ( i_formatData[(int)EFormat.EnableUniteEffect] != string.Empty ) ? true : false;
+			EnableUnitEffect = i_formatData[(int)EFormat.EnableUniteEffect] != string.Empty;
 			m_uniteHintAtlasName = i_formatData[(int)EFormat.UniteHintAtlas];
 			m_uniteHintFile = i_formatData[(int)EFormat.UniteHintFile];
 			m_uniteHintDirtyAtlasName = i_formatData[(int)EFormat.UniteHintDirtyAtlas];
@@ -385,12 +384,12 @@ namespace Mandragora
 			SetAdventDate(ref m_adventDays, i_formatData[(int)EFormat.DesignatedDay]);
 
 			int dayNum			= System.Enum.GetValues(typeof(System.DayOfWeek)).Length;
-			int timeZone		= System.Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
+			int timeZoneNum		= System.Enum.GetValues(typeof(TextTable.ETimeZone)).Length;
 			for( int dayIndex=0; dayIndex<dayNum; ++dayIndex )
 			{
-				for( int timeIndex=0; timeIndex<timeZone; ++timeIndex )
+				for( int timeIndex=0; timeIndex<timeZoneNum; ++timeIndex )
 				{
-					int t = (int)EFormat.Sun_Mon + timeIndex + dayIndex*timeZone;
+					int t = (int)EFormat.Sun_Mon + timeIndex + dayIndex*timeZoneNum;
 					m_oddsList[dayIndex, timeIndex] = float.Parse(i_formatData[t], CultureInfo.InvariantCulture);
 				}
 			}
@@ -411,15 +410,15 @@ namespace Mandragora
 			if( string.IsNullOrEmpty(i_formatStr) )
 				return;
 
-			string[] onenum = i_formatStr.Split('|');
-			int max = onenum.Length;
+			string[] numStrList = i_formatStr.Split('|');
+			int max = numStrList.Length;
 			if( max <= 0 )
 				return;
 
 			io_numList = new int[max];
 			for( int i=0; i<max; ++i )
 			{
-				var str = onenum[i];
+				var str = numStrList[i];
 				io_numList[i] = int.Parse(str);
 			}
 		}

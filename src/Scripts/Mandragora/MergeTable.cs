@@ -135,7 +135,7 @@ namespace Mandragora
 
                 ID = i_format[(int)EFormat.ID];
                 UnlockLevel = i_format[(int)EFormat.UnlockLevel].Length > 0 ? int.Parse(i_format[(int)EFormat.UnlockLevel]) : 0;
-                Type = i_format[(int)EFormat.Type].Length > 0 ? true : false;
+                Type = i_format[(int)EFormat.Type].Length > 0;
 
 
                 string[] splitPoint = i_format[(int)EFormat.Point].Split('|');

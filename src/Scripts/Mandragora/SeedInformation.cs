@@ -102,7 +102,7 @@ namespace Mandragora
         }
 
 
-        public int GetBombLeve()
+        public int GetBombLevel()
         {
             return m_levelTable.Count - 1;
         }

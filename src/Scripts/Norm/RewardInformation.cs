@@ -9,22 +9,22 @@ namespace Norm
     /// </summary>
     internal class RewardInformation
     {
-        private string m_thumbnailAtlasPass;
+        private string m_thumbnailAtlasPath;
         private string m_thumbnailSprite;
 
-        public RewardInformation(int i_score, string i_atlasPass, string i_sprite, string i_thumbnailAtlasPass, string i_thumbnailSprite)
+        public RewardInformation(int i_score, string i_atlasPath, string i_sprite, string i_thumbnailAtlasPath, string i_thumbnailSprite)
         {
             Score = i_score;
-            AtlasPass = i_atlasPass;
+            AtlasPath = i_atlasPath;
             Sprite = i_sprite;
-            m_thumbnailAtlasPass = i_thumbnailAtlasPass;
+            m_thumbnailAtlasPath = i_thumbnailAtlasPath;
             m_thumbnailSprite = i_thumbnailSprite;
         }
 
         /// <summary> 解放に使うポイント </summary>
         public int Score { get; private set; }
         /// <summary> 大きい画像のアトラスのリソースパス </summary>
-        public string AtlasPass { get; private set; }
+        public string AtlasPath { get; private set; }
         public string Sprite { get; private set; }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace Norm
         {
             VallaraDebug.NullAssert(i_sprite, "Not set i_sprite!");
 
-            GameObject atlas = Singleton<ResourceCache>.Instance.LoadResource(m_thumbnailAtlasPass) as GameObject;
-            VallaraDebug.NullAssert(atlas, "Not found atlas! path=" + m_thumbnailAtlasPass);
+            GameObject atlas = Singleton<ResourceCache>.Instance.LoadResource(m_thumbnailAtlasPath) as GameObject;
+            VallaraDebug.NullAssert(atlas, "Not found atlas! path=" + m_thumbnailAtlasPath);
 
             i_sprite.atlas = atlas.GetComponent<UIAtlas>();
             i_sprite.spriteName = m_thumbnailSprite;

@@ -15,9 +15,9 @@ namespace Norm
         {
             ID,
             Score,
-            AtlasPass,
+            AtlasPath,
             Sprite,
-            ThumbnailAtlasPass,
+            ThumbnailAtlasPath,
             ThumbnailSprite,
         }
 
@@ -45,8 +45,8 @@ namespace Norm
                 int id = int.Parse(param[(int)EFormat.ID]);
                 VallaraDebug.Assert(id == m_table.Count, "Reward ids must run from 0! id=" + id);
                 m_table.Add(new RewardInformation(int.Parse(param[(int)EFormat.Score]),
-                    param[(int)EFormat.AtlasPass], param[(int)EFormat.Sprite],
-                    param[(int)EFormat.ThumbnailAtlasPass], param[(int)EFormat.ThumbnailSprite]));
+                    param[(int)EFormat.AtlasPath], param[(int)EFormat.Sprite],
+                    param[(int)EFormat.ThumbnailAtlasPath], param[(int)EFormat.ThumbnailSprite]));
             }
 
             // 解放フラグの保存先を報酬の数だけ用意する

@@ -275,7 +275,7 @@ namespace UI
         /// </summary>
         private void OnStartGrowMessage()
         {
-            this.CallParentFunc("ForceGormMandragora");
+            this.CallParentFunc("ForceGrowMandragora");
         }
 
 

@@ -44,7 +44,7 @@ namespace UI
 
 			m_funcActionList.Add( "EnableTouchMandragora", OnEnableTouchMandragora );
 			m_funcActionList.Add( "DisableTouchMandragora", OnDisableTouchMandragora );
-			m_funcActionList.Add( "ForceGormMandragora", OnForceGormMandragora );
+			m_funcActionList.Add( "ForceGrowMandragora", OnForceGrowMandragora );
 		}
 
 		private void CreateMenu( EMenu i_type )
@@ -78,8 +78,8 @@ namespace UI
 
 		private void OnFixGrowMode( object i_param )
 		{
-			int mode = (int)i_param;
-			m_farm.FixGrowMode( mode );
+			int mandragoraID = (int)i_param;
+			m_farm.FixGrowMode( mandragoraID );
 		}
 
 		private void OnSetPlantCallback( object i_param )
@@ -102,9 +102,9 @@ namespace UI
 			m_farm.DisableTouchMandragora();
 		}
 
-		private void OnForceGormMandragora( GameObject i_sender )
+		private void OnForceGrowMandragora( GameObject i_sender )
 		{
-			m_farm.ForceGormMandragora();
+			m_farm.ForceGrowMandragora();
 		}
 
 		[System.Serializable]

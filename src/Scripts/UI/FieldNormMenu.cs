@@ -124,19 +124,19 @@ namespace UI
                 List<UILabel> labelList =new List<UILabel>(obj.GetComponentsInChildren<UILabel>());
                
                 //タイトルの表示
-                UILabel titleLabel =labelList.Find( label => label.gameObject.name ==m_title ) as UILabel;
+                UILabel titleLabel =labelList.Find( label => label.gameObject.name ==m_title );
                 if( titleLabel!=null ){
                     titleLabel.text =i_title;
                 }
 
                 //説明文の表示
-                UILabel descLabel =labelList.Find( label => label.gameObject.name ==m_description ) as UILabel;
+                UILabel descLabel =labelList.Find( label => label.gameObject.name ==m_description );
                 if( descLabel!=null ){
                     descLabel.text =i_desc;
                 }
 
                 //得点の表示
-                UILabel scoreLabel =labelList.Find( label => label.gameObject.name ==m_score ) as UILabel;
+                UILabel scoreLabel =labelList.Find( label => label.gameObject.name ==m_score );
                 if( scoreLabel!=null ){
                     scoreLabel.text ="+ "+i_score.ToString();
                 }
@@ -144,8 +144,8 @@ namespace UI
                 List<UISprite> spriteList =new List<UISprite>(obj.GetComponentsInChildren<UISprite>());
 
                 //背景の表示
-                UISprite bgSprite    =spriteList.Find( sprite =>	sprite.name ==m_background ) as UISprite;
-                UISprite clearSprite =spriteList.Find( sprite =>	sprite.name ==m_clearMark ) as UISprite;
+                UISprite bgSprite    =spriteList.Find( sprite =>	sprite.name ==m_background );
+                UISprite clearSprite =spriteList.Find( sprite =>	sprite.name ==m_clearMark );
               
                 if( bgSprite !=null && clearSprite!=null ){
                     if( i_succeeded ){
@@ -406,8 +406,8 @@ namespace UI
                 VallaraDebug.NullAssert( box, "Invalid m_rewardCardBoxPrefab!" );
                 box.name ="RewardBox_" + boxIndex.ToString("D2");
                 
-                for( int flame =0; flame <REWARD_SELECT_SIZE && boxIndex *REWARD_SELECT_SIZE +flame <m_rewardCardList.Count; ++flame ){
-                    int cardIndex =boxIndex *REWARD_SELECT_SIZE +flame;
+                for( int slot =0; slot <REWARD_SELECT_SIZE && boxIndex *REWARD_SELECT_SIZE +slot <m_rewardCardList.Count; ++slot ){
+                    int cardIndex =boxIndex *REWARD_SELECT_SIZE +slot;
                     box.AddCard( m_rewardCardList[cardIndex].gameObject );
                 }
                 
@@ -605,7 +605,7 @@ namespace UI
         /// </summary>
         private void OnFinishChangeRewardPage()
         {
-            for( int index =0, boxIndex=m_rewardCardBoxList.Count; index <boxIndex; ++index ){
+            for( int index =0, boxNum=m_rewardCardBoxList.Count; index <boxNum; ++index ){
                 if( m_rewardCardBoxList[index].gameObject==m_rewardCenterObj.centeredObject ){
                    m_currentPage =index;
                    return; 

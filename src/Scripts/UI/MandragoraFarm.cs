@@ -58,10 +58,10 @@ namespace UI
 		private GameObject m_lineEffect;
 		private Mandragora.ESeedType m_currentSeed = Mandragora.ESeedType.Normal;
 		private GameObject m_cursorSeed;
-		private Character.MandragoraAI m_currentToucMandragora;
+		private Character.MandragoraAI m_currentTouchMandragora;
 		private FSMState m_fsmState = new FSMState();
 		private List<Timer> m_chorusTimerList = new List<Timer>();
-		private DateTime m_pauseDataTime = DateTime.Now;
+		private DateTime m_pauseDateTime = DateTime.Now;
 		private bool m_existFinishGrowUpMandragora = false;
 		private EMergePhase m_mergePhase;
 		private Mandragora.MergeInformation m_mergeInformation;
@@ -168,12 +168,12 @@ namespace UI
 		{
 			if (i_pauseStatus) {
 				// ポーズする(アプリがバックグラウンドで動く)時, ポーズした時間を記録.
-				m_pauseDataTime = System.DateTime.Now;
-				VallaraDebug.Log("Pause Time : " + m_pauseDataTime.ToString());
+				m_pauseDateTime = System.DateTime.Now;
+				VallaraDebug.Log("Pause Time : " + m_pauseDateTime.ToString());
 			}
 			else {
 				// ポーズから再開する時、育つ時間を補正する.
-				float elapsedTime = (float)(System.DateTime.Now - m_pauseDataTime).TotalSeconds;
+				float elapsedTime = (float)(System.DateTime.Now - m_pauseDateTime).TotalSeconds;
 				VallaraDebug.Log ("Pause elapsedTime : " + elapsedTime);			
 				foreach (var mandragoraAI in this.CurrentMandragoraAIList) {
 					mandragoraAI.TimeProgress(elapsedTime);
@@ -247,7 +247,7 @@ namespace UI
 		/// <summary>
 		/// 全てのマンドラゴラを強制的に成長させる.
 		/// </summary>
-		public void ForceGormMandragora()
+		public void ForceGrowMandragora()
 		{
 			foreach (var mandragoraAI in this.CurrentMandragoraAIList) {
 				mandragoraAI.ForceGrow();
@@ -323,7 +323,7 @@ namespace UI
 		{
 			if (i_line == null) return false;
 
-			var dataTime = System.DateTime.Now;
+			var dateTime = System.DateTime.Now;
 
 			// マンドラゴラ生成.
 			var height = i_line.LineIndex;
@@ -335,7 +335,7 @@ namespace UI
 				if (!canPlant) continue;
 
 				CreateMandragora(parentObj, 0, height, w, m_currentSeed, 0, 0.0f);
-				Vallara.Singleton<Mandragora.GrowPointManager>.Instance.SetNewGrowPointInformation(height, w, dataTime, m_currentSeed);
+				Vallara.Singleton<Mandragora.GrowPointManager>.Instance.SetNewGrowPointInformation(height, w, dateTime, m_currentSeed);
 				result = true;
 			}
 
@@ -409,8 +409,8 @@ namespace UI
 		{
 			if (m_cursorSeed == null || GameSystem.GameInput.TouchCountPoint == 0) return;
 
-			var touhcPos = (Vector3)GameSystem.GameInput.TouchPoints[0].m_position;
-			var pos = Camera.main.ScreenToWorldPoint(touhcPos);
+			var touchPos = (Vector3)GameSystem.GameInput.TouchPoints[0].m_position;
+			var pos = Camera.main.ScreenToWorldPoint(touchPos);
 			pos = this.transform.InverseTransformPoint(pos);
 			pos.z = m_cursorSeed.transform.localPosition.z;
 			m_cursorSeed.transform.localPosition = pos;
@@ -422,19 +422,19 @@ namespace UI
 		private void UpdateChorus()
 		{
 			// 収穫できる状態のマンドラゴラの個数取得.
-			int exientMandoraCount = 0;
+			int existMandragoraCount = 0;
 			foreach (var mandragoraAI in this.CurrentMandragoraAIList) {
 				if (mandragoraAI.CanCore()) {
-					++exientMandoraCount;
+					++existMandragoraCount;
 				}
 			}
 
 			// 現在収穫できるマンドラゴラのグループ総数.
-			int canCoreMandrawogaGroupCount = exientMandoraCount / CHORUS_GROUP_COUNT;
-			if (exientMandoraCount % CHORUS_GROUP_COUNT > 0) ++canCoreMandrawogaGroupCount;
+			int canCoreMandragoraGroupCount = existMandragoraCount / CHORUS_GROUP_COUNT;
+			if (existMandragoraCount % CHORUS_GROUP_COUNT > 0) ++canCoreMandragoraGroupCount;
 
 			// 各グループのタイマーが一定時間経過したら合唱SEを鳴らす.
-			for (int i = 0; i < canCoreMandrawogaGroupCount && i < m_chorusTimerList.Count; ++i) {
+			for (int i = 0; i < canCoreMandragoraGroupCount && i < m_chorusTimerList.Count; ++i) {
 				m_chorusTimerList[i].Update();
 
 				if (m_chorusTimerList[i].IsOver()) {
@@ -539,7 +539,7 @@ namespace UI
 		/// </summary>
 		private void State_Core_Begin()
 		{
-			m_currentToucMandragora = null;
+			m_currentTouchMandragora = null;
 		}
 
 		/// <summary>
@@ -549,9 +549,9 @@ namespace UI
 		{
 			// タッチしていない場合はタッチ解除へ.
 			if (!GameSystem.GameInput.IsScreenTouch()) {
-				if (m_currentToucMandragora != null) {
-					m_currentToucMandragora.ReleaseMandragora();
-					m_currentToucMandragora = null;
+				if (m_currentTouchMandragora != null) {
+					m_currentTouchMandragora.ReleaseMandragora();
+					m_currentTouchMandragora = null;
 				}
 				return;
 			}
@@ -560,16 +560,16 @@ namespace UI
 			var touchObj = UICamera.hoveredObject;
 
 			// タッチ中のオブジェクトが以前と変わった場合はタッチ解除へ.
-			if (m_currentToucMandragora != null && m_currentToucMandragora.gameObject != touchObj) {
-				m_currentToucMandragora.ReleaseMandragora();
-				m_currentToucMandragora = null;
+			if (m_currentTouchMandragora != null && m_currentTouchMandragora.gameObject != touchObj) {
+				m_currentTouchMandragora.ReleaseMandragora();
+				m_currentTouchMandragora = null;
 			}
 
 			// タッチしているオブジェクトがマンドラゴラの場合は、タッチ処理.
 			var mandragora = (touchObj != null) ? touchObj.GetComponent<Character.MandragoraAI>() : null;
 			if (mandragora != null) {
 				bool result = mandragora.TouchMandragora();
-				m_currentToucMandragora = mandragora;
+				m_currentTouchMandragora = mandragora;
 
 				// マンドラゴラ取得できたら通知.
 				if (result) 
@@ -589,9 +589,9 @@ namespace UI
 		/// </summary>
 		private void State_Core_End()
 		{
-			if (m_currentToucMandragora != null) {
-				m_currentToucMandragora.ReleaseMandragora();
-				m_currentToucMandragora = null;
+			if (m_currentTouchMandragora != null) {
+				m_currentTouchMandragora.ReleaseMandragora();
+				m_currentTouchMandragora = null;
 			}
 		}
 		#endregion

@@ -77,8 +77,8 @@ namespace UI
         /// </summary>
         private void SetTweenPosition(Vector3 i_position)
         {
-            UITweener norm = TweenPosition.Begin(m_messageObject, m_openTime, i_position);
-            norm.onFinished.Add(new EventDelegate(OnFinishedTween));
+            UITweener tween = TweenPosition.Begin(m_messageObject, m_openTime, i_position);
+            tween.onFinished.Add(new EventDelegate(OnFinishedTween));
             m_tweenFlag = true;
         }
 

@@ -93,7 +93,7 @@ namespace Gameplay.PictureBook
                 // シーンオブジェクトをセットする.
                 GameUtility.AttachParentGameObject(cardBox.gameObject, m_cardCenterObj.gameObject);
                 Vector3 localPos = cardBox.transform.localPosition;
-                localPos.x = (float)i;
+                localPos.x = i;
                 cardBox.transform.localPosition = localPos;
                 m_cardBoxList.Add(cardBox);
             }

@@ -48,9 +48,9 @@ namespace UI
             VallaraDebug.NullAssert(m_countLabelObj, "Not set m_countLabelObj!");
             VallaraDebug.NullAssert(m_descriptionLabelObj, "Not set m_descriptionLabelObj!");
             GameObject[] rareList = GameUtility.FindGameObjectsFromNamePrefixInChildren(gameObject, m_rareSpriteName);
-            List<GameObject> rareSorthList = new List<GameObject>(rareList);
-            GameUtility.SortGameObjectPositionInRightDownFromLeftUp(ref rareSorthList);
-            foreach (GameObject rareObj in rareSorthList)
+            List<GameObject> rareSortList = new List<GameObject>(rareList);
+            GameUtility.SortGameObjectPositionInRightDownFromLeftUp(ref rareSortList);
+            foreach (GameObject rareObj in rareSortList)
             {
                 m_rareSpriteList.Add(rareObj.GetComponent<UISprite>());
             }

@@ -30,8 +30,8 @@ namespace UI
         protected void SetCollision(bool i_enable)
         {
             // 自分のオブジェクトの子供のコリジョンを見る.
-            Collider[] collideres = gameObject.GetComponentsInChildren<Collider>();
-            foreach(Collider collider in collideres)
+            Collider[] colliders = gameObject.GetComponentsInChildren<Collider>();
+            foreach(Collider collider in colliders)
             {
                 collider.enabled = i_enable;
             }
