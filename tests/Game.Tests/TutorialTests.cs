@@ -161,7 +161,7 @@ namespace Hamugora.Tests
             Save.NoahRewardPoint = 0.25f;
             MinigameStorage.Instance.CurrentMinigameType = EMinigameType.UFO;
             MinigameStorage.Instance.CurrentLevel = 2;
-            MinigameStorage.Instance.ApplayCurrentScore(14);
+            MinigameStorage.Instance.ApplyCurrentScore(14);
             Save.MinigameBetCount = 12345;
             Save.MinigamePlayCountList[EMinigameType.Space] = 2;
             DateTime installed = Save.InstallDate;

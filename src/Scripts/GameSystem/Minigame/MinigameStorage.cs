@@ -224,7 +224,7 @@ namespace GameSystem.Minigame
 		/// Applaies the current score.
 		/// </summary>
 		/// <param name="i_newScore">I new score.</param>
-		public void ApplayCurrentScore( int i_newScore )
+		public void ApplyCurrentScore( int i_newScore )
 		{	
 			List< int > scoreList = GetScoreList( CurrentMinigameType );
 			if( scoreList[ CurrentLevel - 1 ] < i_newScore )
@@ -349,10 +349,10 @@ namespace GameSystem.Minigame
 			{
 				string line = line_list[i];
 				
-				string[] char_list = line.Split( new char[] {','} );
+				string[] param_list = line.Split( new char[] {','} );
 			
 				TMinigame parameter = new TMinigame();
-				bool isFormat = parameter.Format( i + 1, char_list );
+				bool isFormat = parameter.Format( i + 1, param_list );
 				if( isFormat == false )
 				{
 					break;

@@ -117,8 +117,7 @@ namespace GameSystem.Minigame
 			}
 			else if( m_addHamBetType == EBetType.Power )
 			{
-				int result = GameUtility.Exp( increaseCount, m_addHamBetCount, i_bet );
-				return result;
+				return GameUtility.Exp( increaseCount, m_addHamBetCount, i_bet );
 			}
 
 			return increaseCount;
@@ -246,7 +245,7 @@ namespace GameSystem.Minigame
             {
                 string[] values = item.Split( new char[] {':'} );
 
-                EUFOSpecialDataType type = ( EUFOSpecialDataType )( int )System.Enum.Parse( typeof( EUFOSpecialDataType ), values[ 0 ] );
+                EUFOSpecialDataType type = ( EUFOSpecialDataType )System.Enum.Parse( typeof( EUFOSpecialDataType ), values[ 0 ] );
                 switch( type )
                 {
                     case EUFOSpecialDataType.BombItem:

@@ -111,18 +111,18 @@ namespace Gameplay.Minigame
             {
                 System.Collections.Generic.List<NumberInfo> numInfoList = new System.Collections.Generic.List<NumberInfo>();
 
-                for (int order = 0; order < 10; ++order)
+                for (int number = 0; number < 10; ++number)
                 {
                     GameObject numObj = Instantiate(m_numberItemPrefab) as GameObject;
                     Vallara.VallaraDebug.NullAssert(numObj, "Not created numItem!");
                     GameSystem.GameUtility.AttachParentGameObject(ref numObj, grid.gameObject);
-                    numObj.name = (10 - order).ToString("D2") + "_Number_" + order.ToString("D2");
+                    numObj.name = (10 - number).ToString("D2") + "_Number_" + number.ToString("D2");
 
                     UISprite sprite = numObj.GetComponentInChildren<UISprite>();
                     Vallara.VallaraDebug.NullAssert(sprite, "Not found UISprite!");
-                    sprite.spriteName = m_numberItemPrefix + order.ToString("D2");
+                    sprite.spriteName = m_numberItemPrefix + number.ToString("D2");
 
-                    numInfoList.Add(new NumberInfo(order, numObj));
+                    numInfoList.Add(new NumberInfo(number, numObj));
                 }
 
                 grid.SortAlphabetically();

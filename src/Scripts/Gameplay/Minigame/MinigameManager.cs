@@ -183,7 +183,7 @@ namespace Gameplay.Minigame
 				Game2DFieldManager miniGameField = RootFieldManagerGeneric<Game2DFieldManager>.FindField(Game2DFieldManager.MINIGAME_FIELD_NAME);
 				if (miniGameField == null)
 				{
-					miniGameField = Game2DFieldManager.CreateField(Game2DFieldManager.MINIGAME_FIELD_NAME, 12, 0.0f, RootFieldManager.EPosition.Center);
+					miniGameField = Game2DFieldManager.CreateField(Game2DFieldManager.MINIGAME_FIELD_NAME, Game2DFieldManager.MINIGAME_LAYER, 0.0f, RootFieldManager.EPosition.Center);
 				}
 				miniGameField.AttachObject(i_managerObj);
 				break;

@@ -262,7 +262,7 @@ namespace Gameplay.Minigame
             Vallara.Singleton<Social.FlurryManager>.Instance.SendLogEvent(Social.EFlurryID.StartMinigame, args);
 
             ulong hamsterCount = Vallara.Singleton<SaveSystem.SaveVariable>.Instance.HamsterCount;
-            ulong remainNum = (ulong)((Vallara.Singleton<SaveSystem.SaveVariable>.Instance.HamsterCount < Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.CurrentBetHamsterCount) ? 0 : (Vallara.Singleton<SaveSystem.SaveVariable>.Instance.HamsterCount - Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.CurrentBetHamsterCount));
+            ulong remainNum = (Vallara.Singleton<SaveSystem.SaveVariable>.Instance.HamsterCount < Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.CurrentBetHamsterCount) ? 0 : (Vallara.Singleton<SaveSystem.SaveVariable>.Instance.HamsterCount - Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.CurrentBetHamsterCount);
 
             Gameplay.Window.CounterWindow.CreateCountWindow(UI.EMessageWindowType.HamsterCounter, this.gameObject,
                 hamsterCount, remainNum, OnClosedCountWindow);
@@ -294,8 +294,8 @@ namespace Gameplay.Minigame
             this.ComputeIncreaseCount();
 
             Vallara.VallaraDebug.NullAssert(m_clearSprite, "Not set m_clearSprite!");
-            bool flag = Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.IsClearCurrentMinigame(i_level);
-            m_clearSprite.gameObject.SetActive(flag);
+            bool isClear = Vallara.Singleton<GameSystem.Minigame.MinigameStorage>.Instance.IsClearCurrentMinigame(i_level);
+            m_clearSprite.gameObject.SetActive(isClear);
         }
 
         private void OnClosedHintWindow(UI.MessageWindow i_window)

@@ -87,9 +87,9 @@ namespace Gameplay.Window
          */
         public static void CreateHintWindow( GameObject i_parent, EMinigameType i_minigameType, Action<MessageWindow> i_finishCallback )
         {
-            var go = MessageWindow.CreateWindow<MinigameHintWindow>( EMessageWindowType.MinigameHint, i_parent );
-            go.OnClosedCallback += i_finishCallback;
-            go.MinigameType = i_minigameType;
+            var window = MessageWindow.CreateWindow<MinigameHintWindow>( EMessageWindowType.MinigameHint, i_parent );
+            window.OnClosedCallback += i_finishCallback;
+            window.MinigameType = i_minigameType;
         }
         
         //======================================================================
@@ -162,15 +162,15 @@ namespace Gameplay.Window
 		{
             // 最終ページ以外で、ページが一つ以上あったら
             int pageCount = CurrentPageInfoList.Count;
-			bool IsNext = (pageCount > 0) && (m_currentPage < (pageCount - 1));
+			bool isNext = (pageCount > 0) && (m_currentPage < (pageCount - 1));
 
             // 最初のページ以外
-			bool IsPrev = m_currentPage > 0;
+			bool isPrev = m_currentPage > 0;
 
             VallaraDebug.NullAssert(m_nextButton, "Not set m_nextButton!");
             VallaraDebug.NullAssert(m_prevButton, "Not set m_prevButton!");
-            m_nextButton.gameObject.SetActive(IsNext);
-            m_prevButton.gameObject.SetActive(IsPrev);
+            m_nextButton.gameObject.SetActive(isNext);
+            m_prevButton.gameObject.SetActive(isPrev);
         }
     }
 }

@@ -235,7 +235,7 @@ namespace Gameplay.Window
 			DisplayIncreaseCount = ExistGoal ? m_increaseCount : 0;
 
 			// ミニゲームの獲得スコアを適用
-			Singleton<MinigameStorage>.Instance.ApplayCurrentScore(Score);
+			Singleton<MinigameStorage>.Instance.ApplyCurrentScore(Score);
 
 			// 獲得できたなら加算
 			if( ExistGoal == false || (GoalScore <= Score))
@@ -325,8 +325,7 @@ namespace Gameplay.Window
 		private void SkipAction()
 		{
 			// すでにスキップしていたら何もしない
-			bool isSkip = m_skipMode;
-			if (isSkip)
+			if (m_skipMode)
 			{
 				return;
 			}
@@ -429,11 +428,11 @@ namespace Gameplay.Window
 			// Flurry：バイラルイベントを送信
 			SendViralityFlurry(Social.EViralityType.Twitter);
 
-			string work = "「" + Singleton<MinigameStorage>.Instance.CurrentMinigameName + "」を";
-			work += Singleton<MinigameStorage>.Instance.GetSocialMessage(Score, IsClear());
-			work += "#ハムゴラ " + GameFixedValue.HomepageURL;
+			string tweetText = "「" + Singleton<MinigameStorage>.Instance.CurrentMinigameName + "」を";
+			tweetText += Singleton<MinigameStorage>.Instance.GetSocialMessage(Score, IsClear());
+			tweetText += "#ハムゴラ " + GameFixedValue.HomepageURL;
 			// Twitter投稿
-			Singleton<TwitterManager>.Instance.Tweet(work);
+			Singleton<TwitterManager>.Instance.Tweet(tweetText);
 		}
 
 		/// <summary>

@@ -15,10 +15,10 @@ namespace Gameplay.Minigame.Space
         [SerializeField][Range(0, 1000)]
         public float m_speed;
 
-        [SerializeField][Range(1, 99)]
+        [SerializeField][Range(FixedValue.MIN_LEVEL, FixedValue.MAX_LEVEL)]
         public int m_minLevel = 1;
 
-        [SerializeField][Range(1, 99)]
+        [SerializeField][Range(FixedValue.MIN_LEVEL, FixedValue.MAX_LEVEL)]
         public int m_maxLevel = 1;
 
         [SerializeField]

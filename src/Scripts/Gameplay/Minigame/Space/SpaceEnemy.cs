@@ -44,7 +44,7 @@ namespace Gameplay.Minigame.Space
 
                 Vector3 scale = m_sprite.transform.localScale;
 
-                // Sprite 向右，actual forward 為左
+                // スプライトは右向き、実際の前方は左
                 if ((value == EObjectDirection.Left && scale.x < 0f)
                 || (value == EObjectDirection.Right && scale.x > 0f))
                 {
@@ -111,7 +111,7 @@ namespace Gameplay.Minigame.Space
 
             MandragoraTable table = MandragoraTable.Instance;
             // check id
-            int id = table.IsCroped(i_param.m_id) ? i_param.m_id : 1; // 如果曼陀羅不足默認為一星
+            int id = table.IsCroped(i_param.m_id) ? i_param.m_id : MandragoraTable.DEFAULT_MANDRAGORA_ID; // 収穫していないマンドラゴラならデフォルトのマンドラゴラ
             // load
             MandragoraInformation info = table.GetInfo(id);
             if (info == null)
@@ -162,7 +162,7 @@ namespace Gameplay.Minigame.Space
             }
         }
 
-        /// 角色碰到敵機
+        /// プレイヤーに当たった
         void HitPlayer()
         {
             if (!m_fsmState.IsCurrent(State_Hit))

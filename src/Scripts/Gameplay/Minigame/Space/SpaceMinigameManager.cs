@@ -20,7 +20,7 @@ public class SpaceMinigameManager : MinigameSceneBase
 	float					m_useFuelTime	= 20f;
 
 
-	[Range( 1, 99 ), Header( "Level" )]
+	[Range( FixedValue.MIN_LEVEL, FixedValue.MAX_LEVEL ), Header( "Level" )]
 	[SerializeField]
 	int						m_initLevel		= 1;
 
@@ -374,20 +374,20 @@ public class SpaceMinigameManager : MinigameSceneBase
 		m_bgGrid.Reposition();
 
 		// 当たり判定生成
-		foreach( SpaceFieldWall.EWallPosition i in System.Enum.GetValues( typeof(SpaceFieldWall.EWallPosition) ) )
+		foreach( SpaceFieldWall.EWallPosition position in System.Enum.GetValues( typeof(SpaceFieldWall.EWallPosition) ) )
 		{
 			GameObject colliderGameObj			= new GameObject();
             SpaceFieldWall		spaceFieldWall	= colliderGameObj.AddComponent<SpaceFieldWall>();
-			spaceFieldWall.Initialize( i, FieldSize );
+			spaceFieldWall.Initialize( position, FieldSize );
 			GameUtility.AttachParentGameObject( colliderGameObj, m_bgCollisionLocate );
 		}
 
 		// 隕石生成区間生成
-		foreach( SpaceEndLine.EWallPosition i in System.Enum.GetValues( typeof(SpaceEndLine.EWallPosition) ) )
+		foreach( SpaceEndLine.EWallPosition position in System.Enum.GetValues( typeof(SpaceEndLine.EWallPosition) ) )
 		{
 			GameObject colliderGameObj		= new GameObject();
-            SpaceEndLine	sEndLine		= colliderGameObj.AddComponent<SpaceEndLine>();
-			sEndLine.Initialize( i, FieldSize );
+            SpaceEndLine	spaceEndLine	= colliderGameObj.AddComponent<SpaceEndLine>();
+			spaceEndLine.Initialize( position, FieldSize );
 			GameUtility.AttachParentGameObject( colliderGameObj, m_bgEndLineLocate );
 		}
 
@@ -426,7 +426,7 @@ public class SpaceMinigameManager : MinigameSceneBase
 
 	void UpdateLevel()
 	{
-		if( m_level >= 99 )	return;
+		if( m_level >= FixedValue.MAX_LEVEL )	return;
 
 		m_levelTimer.Update();
 		if( m_levelTimer.IsOver() )
@@ -451,13 +451,13 @@ public class SpaceMinigameManager : MinigameSceneBase
 		if( listGrid.Count == 0 )
 		{
 			// 指定位置から新規に配置する。
-			Vector2 vHalfFSize = ( ( FieldSize * 0.5f ) + i_offset );
-			return GameUtility.GetRandomVector2( -vHalfFSize, vHalfFSize );
+			Vector2 halfFieldSize = ( ( FieldSize * 0.5f ) + i_offset );
+			return GameUtility.GetRandomVector2( -halfFieldSize, halfFieldSize );
 		}
 
 		// 位置をランダムに決める
-		int div = Random.Range( 0, listGrid.Count );
-		Transform randomLocateTrans		= listGrid[ div ];
+		int index = Random.Range( 0, listGrid.Count );
+		Transform randomLocateTrans		= listGrid[ index ];
 		Vector2 randomGridRange			= BGSize * 0.5f + i_offset;
 		Vector3 randomPos				= GameUtility.GetRandomVector2( -randomGridRange, randomGridRange );
 		Vector3 gridlocalPos			= randomLocateTrans.localPosition;

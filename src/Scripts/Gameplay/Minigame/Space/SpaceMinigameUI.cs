@@ -134,14 +134,14 @@ public class SpaceMinigameUI : MinigameUIBase
 			VallaraDebug.NullAssert( m_bombButton );
 			VallaraDebug.NullAssert( m_bombButton.collider );
 
-			bool	shoudEnable	= ( BombEnergy >= 1 );
+			bool	shouldEnable	= ( BombEnergy >= 1 );
 
-			m_bombButton.isEnabled		= shoudEnable;
-			if( m_bombButtonAnimation.enabled && !shoudEnable )
+			m_bombButton.isEnabled		= shouldEnable;
+			if( m_bombButtonAnimation.enabled && !shouldEnable )
 			{
 				m_bombButtonAnimation.value	= m_bombButtonAnimation.from;
 			}
-			m_bombButtonAnimation.enabled	= shoudEnable;
+			m_bombButtonAnimation.enabled	= shouldEnable;
 		}
 		get
 		{

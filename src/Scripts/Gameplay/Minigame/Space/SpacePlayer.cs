@@ -52,8 +52,8 @@ namespace Gameplay.Minigame.Space {
         //! 利用する定数.
         //! ・Range( 0f, 360f ).
         //  ・範囲用の変数.
-        private const float s_angleRange = 135f;    // 角度範囲.
-        private const float s_angleRangeHalf = s_angleRange / 2f;   // 角度範囲半分.
+        private const float ANGLE_RANGE = 135f;    // 角度範囲.
+        private const float ANGLE_RANGE_HALF = ANGLE_RANGE / 2f;   // 角度範囲半分.
 
         [Header( "Move" )]
         [SerializeField, Range( 0f, 2000f )]
@@ -86,7 +86,7 @@ namespace Gameplay.Minigame.Space {
         private InputInfo           m_currentInputInfo  = new InputInfo();
         private FSMState            m_fsmState = new FSMState();
 
-        private readonly AngleInfo[]    s_angleInfos = {
+        private readonly AngleInfo[]    ANGLE_INFOS = {
             new AngleInfo( 0f, EObjectDirectionFlags.Up ),
             new AngleInfo( 90f, EObjectDirectionFlags.Right ),
             new AngleInfo( 180f, EObjectDirectionFlags.Down ),
@@ -261,14 +261,14 @@ namespace Gameplay.Minigame.Space {
                 Vector3         direction = m_moveController.Direction;
                 float           angle = GameSystem.GameUtility.GetRadian( Vector3.up, direction ) * Mathf.Rad2Deg;
 
-                for( int i = 0; i < s_angleInfos.Length; ++i ) {
-                    float       checkAngle      = s_angleInfos[i].Angle;
+                for( int i = 0; i < ANGLE_INFOS.Length; ++i ) {
+                    float       checkAngle      = ANGLE_INFOS[i].Angle;
                     // 右が360で左が-でやってる為.
                     //      ( -30 < x <= 30 ) -> ( 330 < x <= 360 ) に変更する.
-                    float       value           = checkAngle < s_angleRangeHalf && angle > 180f ? -( 360f - angle ) : angle;
+                    float       value           = checkAngle < ANGLE_RANGE_HALF && angle > 180f ? -( 360f - angle ) : angle;
 
-                    if( value >= checkAngle - s_angleRangeHalf && value <= checkAngle + s_angleRangeHalf ) {
-                        CurrentInput.DirectionFlags   |= s_angleInfos[i].DirectionFlags;
+                    if( value >= checkAngle - ANGLE_RANGE_HALF && value <= checkAngle + ANGLE_RANGE_HALF ) {
+                        CurrentInput.DirectionFlags   |= ANGLE_INFOS[i].DirectionFlags;
                     }
                 }
             }

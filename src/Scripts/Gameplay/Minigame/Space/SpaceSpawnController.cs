@@ -19,7 +19,7 @@ namespace Gameplay.Minigame.Space
 		[SerializeField] EnemyParameter m_enemyInfo 	= new EnemyParameter();
 
 		List<SpacePhysicalObject> m_objectList			= new List<SpacePhysicalObject>();
-		List<ItenUtilityInfo> m_itemUtilityList			= new List<ItenUtilityInfo>();
+		List<ItemUtilityInfo> m_itemUtilityList			= new List<ItemUtilityInfo>();
 
 		public event Func<Vector2, Vector3> m_getRandomFunc		= ( Vector2 offset ) => Vector3.zero;
 		public event Func<int> m_getLevelFunc					= () => 1;
@@ -86,9 +86,9 @@ namespace Gameplay.Minigame.Space
 		{
 			if( m_itemUtilityList.Count == 0 )
 			{
-				m_itemUtilityList.Add( new ItenUtilityInfo( m_scoreInfo, this.SpawnScoreItem ) );
-				m_itemUtilityList.Add( new ItenUtilityInfo( m_fuelInfo, this.SpawnFuelItem ) );
-				m_itemUtilityList.Add( new ItenUtilityInfo( m_enemyInfo, this.SpawnEnemy ) );			
+				m_itemUtilityList.Add( new ItemUtilityInfo( m_scoreInfo, this.SpawnScoreItem ) );
+				m_itemUtilityList.Add( new ItemUtilityInfo( m_fuelInfo, this.SpawnFuelItem ) );
+				m_itemUtilityList.Add( new ItemUtilityInfo( m_enemyInfo, this.SpawnEnemy ) );			
 			}
 
 			InitializeSpawnObject();
@@ -151,12 +151,12 @@ namespace Gameplay.Minigame.Space
 			if( i_min >= i_max ) return i_min;
 
 			float range	= i_max - i_min;
-			float rate	= 1 - GetLeveRate();
+			float rate	= 1 - GetLevelRate();
 
 			return i_min + range * rate;
 		}
 
-		public float GetLeveRate()
+		public float GetLevelRate()
 		{
 			int stageLevel = m_getLevelFunc() - 1;
 			int maxLevel = 98;
@@ -271,12 +271,12 @@ namespace Gameplay.Minigame.Space
 		
 		
 		
-		private class ItenUtilityInfo
+		private class ItemUtilityInfo
 		{
 			public SpawnParameter m_paramInfo;
 			public System.Action m_spawnFunc;
 			
-			public ItenUtilityInfo( SpawnParameter i_param, System.Action i_func )
+			public ItemUtilityInfo( SpawnParameter i_param, System.Action i_func )
 			{
 				m_paramInfo	= i_param;
 				m_spawnFunc	= i_func;

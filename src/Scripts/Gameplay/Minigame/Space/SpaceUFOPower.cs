@@ -158,9 +158,9 @@ namespace Gameplay.Minigame.Space {
             CircleCollider2D    cir = this.ObjCollision as CircleCollider2D;
             VallaraDebug.NullAssert( cir );
             Vector2             toObj = i_toObj.Position - Position;
-            float               p   = toObj.sqrMagnitude;
-            float               d   = cir.radius * cir.radius;
-            float               ratio = d > 0f ? p / d : 0f;
+            float               sqrDistance = toObj.sqrMagnitude;
+            float               sqrRadius   = cir.radius * cir.radius;
+            float               ratio = sqrRadius > 0f ? sqrDistance / sqrRadius : 0f;
             ratio = 1f - Mathf.Clamp01( ratio );
             // 距離が近いほどfacterが大きくなる.
 

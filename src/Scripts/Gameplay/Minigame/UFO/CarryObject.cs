@@ -133,7 +133,7 @@ namespace Gameplay.Minigame.UFO
             }
             set
             {
-                VallaraDebug.NullAssert(value, (object)"Not set CurrentWaypoint!");
+                VallaraDebug.NullAssert(value, "Not set CurrentWaypoint!");
 
                 m_currentWaypoint = value;
                 m_direction = value.WayPos;
@@ -177,7 +177,7 @@ namespace Gameplay.Minigame.UFO
 
         private void Awake()
         {
-            VallaraDebug.NullAssert(m_sprite, (object)"Not set m_sprite!");
+            VallaraDebug.NullAssert(m_sprite, "Not set m_sprite!");
 
             m_collider = GetComponent<BoxCollider2D>();
 
@@ -208,9 +208,9 @@ namespace Gameplay.Minigame.UFO
         /// <param name="i_nextPos">終了地点位置</param>
         public void StartMove(float i_time, Vector3 i_nextPos, bool i_throw)
         {
-            var onFinished = TweenPosition.Begin(gameObject, i_time, i_nextPos);
-            onFinished.onFinished.Clear();
-            onFinished.onFinished.Add(new EventDelegate(OnFinishedMoveOfWaypoint));
+            var tween = TweenPosition.Begin(gameObject, i_time, i_nextPos);
+            tween.onFinished.Clear();
+            tween.onFinished.Add(new EventDelegate(OnFinishedMoveOfWaypoint));
             if (i_throw)
                 m_fsmState.ChangeState(State_Throw);
             else
@@ -240,8 +240,8 @@ namespace Gameplay.Minigame.UFO
                 GetComponent<TweenPosition>().enabled = true;
                 return;
             }
-            var def = NextWaypoint.PointPosition - Position;
-            var time = Speed > 0 ? def.magnitude / Speed : 0;
+            var diff = NextWaypoint.PointPosition - Position;
+            var time = Speed > 0 ? diff.magnitude / Speed : 0;
             StartMove(time, NextWaypoint.PointPosition, false);
         }
 
@@ -368,7 +368,7 @@ namespace Gameplay.Minigame.UFO
             }
 
             var hamster = Singleton<HamsterTable>.Instance.GetInformationForID(m_hamsterID);
-            VallaraDebug.NullAssert(hamster, (object)string.Empty);
+            VallaraDebug.NullAssert(hamster, string.Empty);
 
             hamster.ChangeDefaultSprite(m_sprite);
         }

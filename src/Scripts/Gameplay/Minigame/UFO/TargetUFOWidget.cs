@@ -41,7 +41,7 @@ namespace Gameplay.Minigame.UFO
                 value = Mathf.Max(0, value);
                 m_currentCount = value;
 
-                VallaraDebug.NullAssert(m_countLabel, (object)"Not set m_countLabel!");
+                VallaraDebug.NullAssert(m_countLabel, "Not set m_countLabel!");
                 m_countLabel.text = value.ToString();
             }
         }
@@ -98,9 +98,9 @@ namespace Gameplay.Minigame.UFO
 
         private void Awake()
         {
-            VallaraDebug.NullAssert(m_countLabel, (object)"Not set m_countLabel!");
-            VallaraDebug.NullAssert(m_hamsterSprite, (object)"Not set m_hamsterSprite!");
-            VallaraDebug.NullAssert(m_switchTween, (object)"Not set m_switchTween!");
+            VallaraDebug.NullAssert(m_countLabel, "Not set m_countLabel!");
+            VallaraDebug.NullAssert(m_hamsterSprite, "Not set m_hamsterSprite!");
+            VallaraDebug.NullAssert(m_switchTween, "Not set m_switchTween!");
 
             CurrentCount = m_currentCount;
 
@@ -125,7 +125,7 @@ namespace Gameplay.Minigame.UFO
             m_hamsterID = m_reserveHamsterID;
 
             var hamster = Singleton<HamsterTable>.Instance.GetInformationForID(m_hamsterID);
-            VallaraDebug.NullAssert(hamster, (object)("Not found hamsterInfo! id=" + m_hamsterID));
+            VallaraDebug.NullAssert(hamster, "Not found hamsterInfo! id=" + m_hamsterID);
             hamster.ChangeDefaultSprite(m_hamsterSprite);
         }
 

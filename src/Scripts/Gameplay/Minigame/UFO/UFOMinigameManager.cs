@@ -331,7 +331,7 @@ namespace Gameplay.Minigame.UFO
 
 			SingletonMonoBehaviour<SoundManger>.Instance.BGMPitch = m_levelData.BGMPitch;
 
-			m_waypointManager.SetFunckWaypointForForkBranch(OnGetForkWaypoint);
+			m_waypointManager.SetFuncWaypointForForkBranch(OnGetForkWaypoint);
 			m_fsmState.ChangeState(State_Ready);
 		}
 
@@ -440,7 +440,7 @@ namespace Gameplay.Minigame.UFO
 		{
 			if(m_lineSeedTimer != null && m_lineSeedTimer.IsOver())
 			{
-				return -1;
+				return CarryObject.SEED_ID;
 			}
 			
 			// 種が出る確率かい？
@@ -451,23 +451,23 @@ namespace Gameplay.Minigame.UFO
 					float random = UnityEngine.Random.Range(0.0f, 1.0f);
 					if(random <= m_levelData.Special.GetParam<float>(EUFOSpecialDataType.BombItem))
 					{
-						return -2;
+						return CarryObject.BOMB_ID;
 					}
 				}
-				return -1;
+				return CarryObject.SEED_ID;
 			}
 
 			// 運ぶためのハムスターを決める。
-			int min    = (m_targetWidgetList.Count < RandomTypeCount) ? m_targetWidgetList.Count + 1 : m_targetWidgetList.Count;
-			int randam = UnityEngine.Random.Range(0, min);
+			int range  = (m_targetWidgetList.Count < RandomTypeCount) ? m_targetWidgetList.Count + 1 : m_targetWidgetList.Count;
+			int index  = UnityEngine.Random.Range(0, range);
 
-			if(randam >= m_targetWidgetList.Count)
+			if(index >= m_targetWidgetList.Count)
 			{
 				return m_randomHamTable[UnityEngine.Random.Range(m_targetWidgetList.Count, RandomTypeCount)].ID;
 			}
 			else
 			{
-				return m_targetWidgetList[randam].HamsterID;
+				return m_targetWidgetList[index].HamsterID;
 			}
 		}
 		
@@ -496,12 +496,12 @@ namespace Gameplay.Minigame.UFO
 			}
 
 			//タマゴはマイナス判定
-			if(i_obj.HamsterID == -1)
+			if(i_obj.HamsterID == CarryObject.SEED_ID)
 			{
 				target.CurrentCount -= DeductionSeed;
 				return;
 			}
-			else if(i_obj.HamsterID == -2)
+			else if(i_obj.HamsterID == CarryObject.BOMB_ID)
 			{
 				CreateBombEffect();
 				return;
@@ -521,7 +521,7 @@ namespace Gameplay.Minigame.UFO
 		/// <summary>
 		/// 移動後のSE再生
 		/// </summary>
-		void PlaySEOfFinishedMovd(CarryObject i_obj)
+		void PlaySEOfFinishedMove(CarryObject i_obj)
 		{
 			VallaraDebug.NullAssert(i_obj, "Not set i_obj!");
 
@@ -530,7 +530,7 @@ namespace Gameplay.Minigame.UFO
 			{
 				return;
 			}
-			if(i_obj.HamsterID == -1)
+			if(i_obj.HamsterID == CarryObject.SEED_ID)
 			{
 				SingletonMonoBehaviour<SoundManger>.Instance.PlayOnceSE(ESEType.UFO_Miss);
 			}
@@ -605,7 +605,7 @@ namespace Gameplay.Minigame.UFO
 			VallaraDebug.NullAssert(i_obj, "Not set i_obj!");
 			
 			UpdateTotalCount(i_obj);
-			PlaySEOfFinishedMovd(i_obj);
+			PlaySEOfFinishedMove(i_obj);
 
 			//オブジェクト破棄
 			m_carryObjectList.Remove(i_obj);

@@ -79,9 +79,9 @@ namespace Gameplay.Minigame.UFO
 
         private void Awake()
         {
-            VallaraDebug.NullAssert(m_routeObject, (object)"Not set m_routeObject!");
-            VallaraDebug.NullAssert(m_mandragoraObj, (object)"Not set m_mandragoraObj!");
-            VallaraDebug.NullAssert(m_animation, (object)"Not set m_animation!");
+            VallaraDebug.NullAssert(m_routeObject, "Not set m_routeObject!");
+            VallaraDebug.NullAssert(m_mandragoraObj, "Not set m_mandragoraObj!");
+            VallaraDebug.NullAssert(m_animation, "Not set m_animation!");
 
             m_animation.enabled = false;
 

@@ -106,13 +106,13 @@ namespace Gameplay.Minigame.UFO
             if (next == null)
                 return;
 
-            VallaraDebug.NullAssert(i_object, (object)"Not set i_object!");
+            VallaraDebug.NullAssert(i_object, "Not set i_object!");
             i_object.CurrentWaypoint = this;
             i_object.NextWaypoint = next;
             i_object.Position = PointPosition;
 
-            Vector3 def = PointPosition - next.PointPosition;
-            float len = def.magnitude;
+            Vector3 diff = PointPosition - next.PointPosition;
+            float len = diff.magnitude;
             float time = i_object.Speed > 0 ? len / i_object.Speed : 0;
             i_object.StartMove(time, next.PointPosition, false);
         }
@@ -123,10 +123,10 @@ namespace Gameplay.Minigame.UFO
         /// <param name="i_object"></param>
         public void ThrowMove(CarryObject i_object)
         {
-            VallaraDebug.NullAssert(i_object, (object)"Not set i_object!");
+            VallaraDebug.NullAssert(i_object, "Not set i_object!");
             i_object.NextWaypoint = this;
-            Vector3 def = PointPosition - i_object.Position;
-            float time = i_object.ThrowSpeed > 0 ? def.magnitude / i_object.ThrowSpeed : 0;
+            Vector3 diff = PointPosition - i_object.Position;
+            float time = i_object.ThrowSpeed > 0 ? diff.magnitude / i_object.ThrowSpeed : 0;
             i_object.StartMove(time, PointPosition, true);
         }
 

@@ -34,7 +34,7 @@ namespace Gameplay.Minigame.UFO
 
         private void Awake()
         {
-            VallaraDebug.NullAssert(m_objPoint, (object)"Not set m_objPoint!");
+            VallaraDebug.NullAssert(m_objPoint, "Not set m_objPoint!");
 
             m_waypointList.AddRange(GetComponentsInChildren<UFOWaypoint>());
         }
@@ -49,13 +49,13 @@ namespace Gameplay.Minigame.UFO
         /// <param name="i_wayType"></param>
         public void StartMove(CarryObject i_object, UFOWaypoint.EWayType i_wayType)
         {
-            VallaraDebug.NullAssert(m_objPoint, (object)"Not set m_objPoint!");
-            VallaraDebug.NullAssert(i_object, (object)"Not set i_object!");
+            VallaraDebug.NullAssert(m_objPoint, "Not set m_objPoint!");
+            VallaraDebug.NullAssert(i_object, "Not set i_object!");
             GameObject obj = i_object.gameObject;
             GameUtility.AttachParentGameObject(ref obj, m_objPoint);
 
             var waypoint = FindWaypoint(i_wayType);
-            VallaraDebug.NullAssert(waypoint, (object)("Not found waypoint! type=" + i_wayType));
+            VallaraDebug.NullAssert(waypoint, "Not found waypoint! type=" + i_wayType);
             waypoint.StartMove(i_object);
         }
 
@@ -67,10 +67,10 @@ namespace Gameplay.Minigame.UFO
         /// <param name="i_wayType"></param>
         public void ThrowMove(CarryObject i_object, UFOWaypoint.EWayType i_wayType)
         {
-            VallaraDebug.NullAssert(i_object, (object)"Not set i_object!");
+            VallaraDebug.NullAssert(i_object, "Not set i_object!");
 
             var waypoint = FindWaypoint(i_wayType);
-            VallaraDebug.NullAssert(waypoint, (object)("Not found waypoint! type=" + i_wayType));
+            VallaraDebug.NullAssert(waypoint, "Not found waypoint! type=" + i_wayType);
             waypoint.ThrowMove(i_object);
         }
 
@@ -79,7 +79,7 @@ namespace Gameplay.Minigame.UFO
         /// デリゲート
         /// </summary>
         /// <param name="i_func"></param>
-        public void SetFunckWaypointForForkBranch(Func<UFOWaypoint> i_func)
+        public void SetFuncWaypointForForkBranch(Func<UFOWaypoint> i_func)
         {
             m_waypointList.ForEach(waypoint =>
             {

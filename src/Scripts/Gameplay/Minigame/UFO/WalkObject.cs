@@ -35,7 +35,7 @@ namespace Gameplay.Minigame.UFO
         private Vector2 m_moveSize = Vector2.zero;
         private Vector3 m_startPosition = Vector3.zero;
         private Vector3 m_endPosition = Vector3.zero;
-        private float m_moveSpped = MAX_SPEED / 2;
+        private float m_moveSpeed = MAX_SPEED / 2;
         private EDirection m_direction;
         private int m_mandragoraID;
 
@@ -76,8 +76,8 @@ namespace Gameplay.Minigame.UFO
 
         private void Awake()
         {
-            VallaraDebug.NullAssert(m_sprite, (object)"Not set m_sprite!");
-            VallaraDebug.NullAssert(m_animation, (object)"Not set m_sprite!");
+            VallaraDebug.NullAssert(m_sprite, "Not set m_sprite!");
+            VallaraDebug.NullAssert(m_animation, "Not set m_sprite!");
 
             m_sprite.enabled = false;
             m_animation.enabled = false;
@@ -141,18 +141,18 @@ namespace Gameplay.Minigame.UFO
 
             // 移動速度生成
             float randRate = UnityEngine.Random.Range(0f, 1f);
-            m_moveSpped = randRate * (MAX_SPEED - MIN_SPEED) + MIN_SPEED;
+            m_moveSpeed = randRate * (MAX_SPEED - MIN_SPEED) + MIN_SPEED;
 
             // マンドラゴラを指定する
-            m_mandragoraID = MandragoraIDList.Count > 0 ? MandragoraIDList[UnityEngine.Random.Range(0, MandragoraIDList.Count)] : 1;
+            m_mandragoraID = MandragoraIDList.Count > 0 ? MandragoraIDList[UnityEngine.Random.Range(0, MandragoraIDList.Count)] : MandragoraTable.DEFAULT_MANDRAGORA_ID;
             var mandragora = Singleton<MandragoraTable>.Instance.GetInfo(m_mandragoraID);
-            VallaraDebug.NullAssert(mandragora, (object)("Not found MandragoraInfo! id=" + m_mandragoraID));
+            VallaraDebug.NullAssert(mandragora, "Not found MandragoraInfo! id=" + m_mandragoraID);
 
             // 見た目を初期化する
-            VallaraDebug.NullAssert(m_sprite, (object)"Not set m_sprite!");
+            VallaraDebug.NullAssert(m_sprite, "Not set m_sprite!");
             mandragora.ApplyIdleSprite(m_sprite);
 
-            VallaraDebug.NullAssert(m_animation, (object)"Not set m_sprite!");
+            VallaraDebug.NullAssert(m_animation, "Not set m_sprite!");
             m_animation.namePrefix = mandragora.MoveSprite;
             m_animation.loop = true;
             m_animation.framesPerSecond = (int)(randRate * (MAX_ANIME_SPEED - MIN_ANIME_SPEED) + MIN_ANIME_SPEED);
@@ -213,7 +213,7 @@ namespace Gameplay.Minigame.UFO
             transform.localPosition = m_startPosition;
 
             float distance = m_direction == EDirection.Top || m_direction == EDirection.Bottom ? m_moveSize.y : m_moveSize.x;
-            var tween = TweenPosition.Begin(gameObject, distance / m_moveSpped, m_endPosition);
+            var tween = TweenPosition.Begin(gameObject, distance / m_moveSpeed, m_endPosition);
             tween.SetOnFinished(OnFinishMove);
             tween.enabled = !Pause;
         }
